@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class RayCaster : MonoBehaviour {
+	
+	public GameObject rayObj;
+	public GUISkin skin;
+
+	string hitObjName = string.Empty;
+	string[] sperator = new string[]{"_"};
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Check ray hit or not
+	void Update () {
+		RaycastHit hit;
+		// Casts from the local position, so the ray is only in world space when the object has no
+		// parent offset.
+		Ray ray = new Ray(transform.localPosition, transform.forward);
+		
+		if(Physics.Raycast(ray, out hit, 10000.0f)) {
+			hitObjName = hit.collider.name;
+			if(hitObjName.Contains("_")){
+				// Keeps only the part before the first underscore, for example "Door_Left" gives
+				// "Door".
+				hitObjName = hitObjName.Split(sperator,System.StringSplitOptions.None)[0];
+			}
+			
+        } else {
+			// A single space, not empty, marks that nothing was hit.
+			hitObjName = " ";
+		}
+	}
+	
+	void OnGUI(){
+	}
+}
