@@ -446,6 +446,7 @@ public class CElabController : MonoBehaviour
     IEnumerator OnModelClick(CModelBundle bundle)
     {
         Debug.LogError("REPORTING MODEL TRACK...");
+        StartCoroutine(reportModelTrack(bundle.mModelId));
 
         string jsoncontent = string.Empty;
         yield return StartCoroutine(GetModelURL((Value) => { jsoncontent = Value; }));
@@ -654,6 +655,12 @@ public class CElabController : MonoBehaviour
     public void OnClick_Back_ModelsPanel()
     {
         Invoke("ShowSubjectsPanel", 0.4f);
+    }
+
+    void ShowSubjectsPanel()
+    {
+        SubjectsPanelAnimator.gameObject.SetActive(true);
+        ModelsPanelAnimator.gameObject.SetActive(false);
     }
 
     IEnumerator reportModelTrack(int modelId)

@@ -1,0 +1,4 @@
+public class JModels
+{
+	public JModelInfo[] models;
+}

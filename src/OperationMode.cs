@@ -1,0 +1,6 @@
+public enum OperationMode
+{
+	NONE,
+	DTPLAYER,
+	ARPLAYER
+}
