@@ -1,0 +1,6 @@
+/// <summary>Kind of an object instantiated through IOManager.</summary>
+public enum EnumObjectType
+{
+    COMMONOBJECT,
+    EXPLOSIVE
+}
