@@ -33,5 +33,7 @@ public class RayCaster : MonoBehaviour {
 	}
 	
 	void OnGUI(){
+		GUI.skin = skin;
+		GUI.Label(new Rect(10, 10, 300, 40), hitObjName);
 	}
 }
