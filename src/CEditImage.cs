@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections;
-using DigiPhoto;
 using System.IO;
 
 //SINCE U PICKED THIS SCRIPT MANUALLY FOR THE included scene ATTACH this script to UICanvas ShareWindow.

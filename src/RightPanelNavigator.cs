@@ -13,9 +13,4 @@ public class RightPanelNavigator : MonoBehaviour {
 	public void OnHide(){
 		panel.SetActive (false);
 	}
-
-	// The side panel's handle opens it again.
-	public void OnShow(){
-		panel.SetActive (true);
-	}
 }

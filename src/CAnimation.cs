@@ -1,0 +1,4 @@
+/// <summary>The parameter type of CAnimationStyle.ApplyAnimation; nothing uses a member of it.</summary>
+public class CAnimation
+{
+}
