@@ -2,6 +2,7 @@
 // Mobile, global namespace): native messages, dialogs and preloaders are printed; the billing
 // stand-in connects but answers every purchase unpaid (only a test may make the next one succeed).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -120,16 +121,21 @@ public class AndroidInAppPurchaseManager : MonoBehaviour
     // Tests only: the next Subscribe is paid.
     internal static void SucceedNextPurchase() { succeedNext = true; }
 
+    // The store answers on a later frame, as the device's billing service does.
     public void loadStore()
     {
-        Debug.Log("AndroidInAppPurchaseManager: billing connected");
-        ActionBillingSetupFinished?.Invoke(new BillingResult(0, "Setup successful."));
+        StartCoroutine(NextFrame(() => {
+            Debug.Log("AndroidInAppPurchaseManager: billing connected");
+            ActionBillingSetupFinished?.Invoke(new BillingResult(0, "Setup successful."));
+        }));
     }
 
     public void retrieveProducDetails()
     {
-        ActionRetrieveProducsFinished?.Invoke(new BillingResult(0, "Inventory refresh successful."));
+        StartCoroutine(NextFrame(() => ActionRetrieveProducsFinished?.Invoke(new BillingResult(0, "Inventory refresh successful."))));
     }
+
+    static IEnumerator NextFrame(Action then) { yield return null; then(); }
 
     public void Subscribe(string sku)
     {

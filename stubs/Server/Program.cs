@@ -106,15 +106,29 @@ public static class ServerHost
             return Results.Text("Image uploaded.");
         });
 
-        app.MapGet("/models/{asset}.zip", (string asset) =>
+        // The zip goes out in ten parts over two seconds, as over a phone's network, so the
+        // download shows progress and can be cancelled.
+        app.MapGet("/models/{asset}.zip", async (string asset, HttpContext ctx) =>
         {
             string dir = Path.Combine(ModelsFolder, asset);
             if (asset.Contains("..") || !Directory.Exists(dir))
-                return Results.NotFound("No model " + asset);
+            {
+                ctx.Response.StatusCode = 404;
+                await ctx.Response.WriteAsync("No model " + asset);
+                return;
+            }
             var ms = new MemoryStream();
             ZipFile.CreateFromDirectory(dir, ms);
-            Log("models: " + asset + ".zip (" + ms.Length + " bytes)");
-            return Results.File(ms.ToArray(), "application/zip", asset + ".zip");
+            byte[] zip = ms.ToArray();
+            Log("models: " + asset + ".zip (" + zip.Length + " bytes)");
+            ctx.Response.ContentType = "application/zip";
+            ctx.Response.ContentLength = zip.Length;
+            for (int i = 0, part = zip.Length / 10 + 1; i < zip.Length; i += part)
+            {
+                await Task.Delay(200, ctx.RequestAborted);
+                await ctx.Response.Body.WriteAsync(zip, i, Math.Min(part, zip.Length - i), ctx.RequestAborted);
+                await ctx.Response.Body.FlushAsync(ctx.RequestAborted);
+            }
         });
 
         app.StartAsync().GetAwaiter().GetResult();
