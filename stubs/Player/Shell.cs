@@ -221,7 +221,7 @@ namespace Player
             for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i);
         }
 
-        GameObject Find(string path, bool must = true)
+        public GameObject Find(string path, bool must = true)
         {
             var parts = path.Trim('/').Split('/');
             var go = Roots().FirstOrDefault(r => r.name == parts[0]);
