@@ -28,8 +28,8 @@ public class TouchOrbit : MonoBehaviour {
 	{
 		gameCamera = CTools.GetMainCamera();
 		distance = Mathf.Abs(transform.position.z);
-		x = transform.eulerAngles.x;
-		y = transform.eulerAngles.y;
+		x = transform.eulerAngles.y;
+		y = transform.eulerAngles.x;
 	}
 
 	void Update()
