@@ -342,6 +342,12 @@ namespace Player
             if (t.IsEnum) return Enum.Parse(t, s.Replace('|', ','), true);
             if (t == typeof(bool)) return bool.Parse(s);
             if (t.IsPrimitive) return Convert.ChangeType(s, t, Inv);
+            if (typeof(Delegate).IsAssignableFrom(t))   // a delegate argument (e.g. `print`): prints the arguments it is called with
+            {
+                var ps = t.GetMethod("Invoke").GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType)).ToArray();
+                var all = System.Linq.Expressions.Expression.NewArrayInit(typeof(object), ps.Select(p => System.Linq.Expressions.Expression.Convert(p, typeof(object))));
+                return System.Linq.Expressions.Expression.Lambda(t, System.Linq.Expressions.Expression.Call(((Action<object[]>)PrintArgs).Method, all), ps).Compile();
+            }
             var items = s.Length == 0 ? new string[0] : s.Split(',');
             if (t.IsArray)
             {
@@ -370,6 +376,8 @@ namespace Player
             if (t == typeof(Rect)) return new Rect(f[0], f[1], f[2], f[3]);
             throw new Exception("cannot make a " + t.Name + " of " + s);
         }
+
+        static void PrintArgs(object[] a) => Out(string.Join(" ", a.Select(x => Fmt(x))));
 
         // A blank placeholder asset (material, clip, sprite, texture...) of that name; the same name
         // gives the same asset.

@@ -128,7 +128,7 @@ public class Animator : Behaviour { public Avatar avatar { get; set; } }
 
 public class AudioClip : Object
 {
-	public float length { get; private set; }
+	public float length { get; private set; } = 1;   // a placeholder clip (no sound data) lasts 1 s
 	public static AudioClip Create(string name, int samples, int channels, int frequency, bool stream) => new AudioClip { name = name, length = (float)samples / frequency };
 }
 // plays for the clip's length on simulated time (looping keeps it playing); no sound
