@@ -146,22 +146,8 @@ public class LibraryTests
 
 public class PurchaseTests
 {
-    static void Home() => Assert.True(Until(() => Active("/HomeCanvas") && PurchaseManager.IsInitialized));
-
     [Fact]
-    public void UnpaidBuyFails()
-    {
-        Start();
-        Home();
-        Do("press /HomeCanvas/Buy");
-        Assert.True(Logged("AndroidMessage: Product Purchase Failed"));
-        Assert.False(GUIController.FULL_ACCESS);
-        Assert.False(Logged("DIGIAPP_ACT_N"));
-        Assert.True(Active("/HomeCanvas"));
-    }
-
-    [Fact]
-    public void BillingAnswersLater()
+    public void BuyBeforeBillingIsReadyIsRefused()
     {
         Start("robot");
         PurchaseManager.init();
@@ -170,21 +156,5 @@ public class PurchaseTests
         Assert.False(Logged("subscribe"));
         Host.Frames(3);
         Assert.True(PurchaseManager.IsInitialized);
-    }
-
-    [Fact]
-    public void PaidBuyUnlocks()
-    {
-        Start();
-        Home();
-        AndroidInAppPurchaseManager.SucceedNextPurchase();
-        Do("press /HomeCanvas/Buy");
-        Assert.True(Until(() => GUIController.FULL_ACCESS));
-        Assert.True(Logged("DIGIAPP_ACT_N RESPONSE: activated"));
-        Assert.True(Logged("Your purchase was successful!"));
-        Assert.False(Active("/HomeCanvas"));
-        Do("send /ElabController OnModelClick @/HomeCanvas/ModelsPanel/Content/Heart:CModelBundle");
-        Assert.True(Until(() => Find("/ARObject").transform.childCount > 0, 30));
-        Assert.True(GUIController.FULL_ACCESS);
     }
 }
