@@ -7,7 +7,7 @@ public class CARGUI
 {
     public static readonly CARGUI Instance = new CARGUI();
 
-    public Transform target;
+    private Transform target;
 
     public void StartGUI(Transform t)
     {

@@ -13,7 +13,7 @@ public class CMainController : MonoBehaviour
 
     public bool exploded = false;
     public bool toggle_ovr = false;
-    public float explodeFactor = 2f;
+    private float explodeFactor = 2f;
     public GameObject titler;
 
     private ActionMode mode = ActionMode.ROTATE;
@@ -63,14 +63,13 @@ public class CMainController : MonoBehaviour
     void OnDisable()
     {
         FingerGestures.OnFingerTap -= OnFingerTap;
-        activeAction = ActionMode.ROTATE;
     }
 
     void Record()
     {
         origins.Clear();
         exploded = false;
-        model = GUIController.Instance == null ? null : GUIController.Instance.GetSelectedObject();
+        model = GUIController.Instance.GetSelectedObject();
         if (model == null) return;
         for (int i = 0; i < model.childCount; i++)
         {

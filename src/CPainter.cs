@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class CPainter : MonoBehaviour
 {
     public Material lineMaterial;
-    public float distance = 1f;
+    private float distance = 1f;
 
     private readonly List<Vector3> points = new List<Vector3>();
 

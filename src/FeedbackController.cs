@@ -15,12 +15,8 @@ public class FeedbackController : MonoBehaviour {
 	public GameObject feedbackPanel;
 	public Text txtTitle;
 
-	public int actionType;
-
 	public void SetActionType(int type, string title){
-		actionType = type;
 		txtTitle.text = title;
-		feedbackPanel.SetActive (true);
 	}
 
 	public void OnClick_Close(){

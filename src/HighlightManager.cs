@@ -19,9 +19,10 @@ public static class HighlightManager
             return;
 
         var h = go.GetComponent<CHighlight>();
-        if (!h)
+        if (!h && on)
             h = go.AddComponent<CHighlight>();
 
-        h.SetHighlight(on);
+        if (h)
+            h.SetHighlight(on);
     }
 }

@@ -5,13 +5,11 @@ using UnityEngine;
 /// </summary>
 public class TranslateAnimals : MonoBehaviour {
 
-	string mode;
 	float speed;
 	bool moving;
 
 	public void PlayTranslate(string mode, float speed)
 	{
-		this.mode = mode;
 		this.speed = speed;
 		moving = true;
 	}
