@@ -216,17 +216,12 @@ namespace Player
         List<GameObject> Roots() => roots.Where(r => r && r.transform.parent == null)
             .Concat(Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)).Distinct().ToList();
 
-        static IEnumerable<Transform> Children(Transform t)
-        {
-            for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i);
-        }
-
         public GameObject Find(string path, bool must = true)
         {
             var parts = path.Trim('/').Split('/');
             var go = Roots().FirstOrDefault(r => r.name == parts[0]);
             for (int i = 1; go && i < parts.Length; i++)
-                go = Children(go.transform).FirstOrDefault(c => c.name == parts[i])?.gameObject;
+                go = go.transform.Find(parts[i])?.gameObject;
             if (!go && must) throw new Exception("no object " + path);
             return go ? go : null;
         }
@@ -452,7 +447,7 @@ namespace Player
         {
             var comps = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
             Out(indent + go.name + (go.activeSelf ? "" : " (inactive)") + (comps.Any() ? " [" + string.Join(", ", comps) + "]" : ""));
-            foreach (var c in Children(go.transform)) Ls(c.gameObject, indent + "  ");
+            foreach (Transform c in go.transform) Ls(c.gameObject, indent + "  ");
         }
     }
 }

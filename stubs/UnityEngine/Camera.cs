@@ -6,25 +6,20 @@ using System.Linq;
 namespace UnityEngine;
 
 public enum RenderingPath { UsePlayerSettings = -1, VertexLit, Forward, DeferredLighting, DeferredShading }
-public enum LightShadows { None, Hard, Soft }
 
 public class Camera : Behaviour
 {
 	public float fieldOfView { get; set; } = 60;
 	public float nearClipPlane { get; set; } = 0.3f;
 	public float farClipPlane { get; set; } = 1000;
-	public float depth { get; set; }
-	public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 	public float aspect { get; set; } = 1280f / 720;
-	public bool orthographic { get; set; }
-	public float orthographicSize { get; set; } = 5;
 	public int cullingMask { get; set; } = -1;
 	public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
 	public static Camera main => Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
 	public void CopyFrom(Camera o)
 	{
-		fieldOfView = o.fieldOfView; nearClipPlane = o.nearClipPlane; farClipPlane = o.farClipPlane; depth = o.depth; rect = o.rect; aspect = o.aspect;
-		orthographic = o.orthographic; orthographicSize = o.orthographicSize; cullingMask = o.cullingMask; renderingPath = o.renderingPath;
+		fieldOfView = o.fieldOfView; nearClipPlane = o.nearClipPlane; farClipPlane = o.farClipPlane; aspect = o.aspect;
+		cullingMask = o.cullingMask; renderingPath = o.renderingPath;
 		transform.position = o.transform.position; transform.rotation = o.transform.rotation;
 	}
 	float Tan => Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
@@ -32,19 +27,18 @@ public class Camera : Behaviour
 	Vector3 Local(Vector3 s, float z)
 	{
 		float nx = s.x / Screen.width * 2 - 1, ny = s.y / Screen.height * 2 - 1;
-		return orthographic ? new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, z) : new Vector3(nx * Tan * aspect * z, ny * Tan * z, z);
+		return new Vector3(nx * Tan * aspect * z, ny * Tan * z, z);
 	}
 	public Ray ScreenPointToRay(Vector3 s)
 	{
 		var a = Local(s, nearClipPlane);
-		return new Ray(transform.position + transform.rotation * a, transform.rotation * (orthographic ? Vector3.forward : a));
+		return new Ray(transform.position + transform.rotation * a, transform.rotation * a);
 	}
 	public Vector3 ScreenToWorldPoint(Vector3 s) => transform.position + transform.rotation * Local(s, s.z);
 	public Vector3 WorldToScreenPoint(Vector3 w)
 	{
 		var l = Quaternion.Inverse(transform.rotation) * (w - transform.position);
-		float sx = orthographic ? orthographicSize * aspect : Tan * aspect * l.z, sy = orthographic ? orthographicSize : Tan * l.z;
-		return new Vector3((l.x / sx + 1) / 2 * Screen.width, (l.y / sy + 1) / 2 * Screen.height, l.z);
+		return new Vector3((l.x / (Tan * aspect * l.z) + 1) / 2 * Screen.width, (l.y / (Tan * l.z) + 1) / 2 * Screen.height, l.z);
 	}
 }
 
@@ -52,23 +46,20 @@ public struct RaycastHit
 {
 	public Collider collider { get; internal set; }
 	public Transform transform => collider?.transform;
-	public Vector3 point { get; internal set; }
 	public float distance { get; internal set; }
 }
 
 public static class Physics
 {
 	public const int DefaultRaycastLayers = ~4;
-	// every enabled collider of an active object on the mask whose world bounds the ray crosses, nearest first
-	public static RaycastHit[] RaycastAll(Ray r, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers) =>
-		Engine.SceneObjects().Where(g => g.activeInHierarchy && (mask & 1 << g.layer) != 0).SelectMany(g => g.comps.OfType<Collider>())
-			.Select(c => c.enabled && c.bounds.IntersectRay(r, out float d) && d <= max ? new RaycastHit { collider = c, point = r.GetPoint(d), distance = d } : default)
-			.Where(h => h.collider != null).OrderBy(h => h.distance).ToArray();
+	// the nearest enabled collider of an active object on the mask whose world bounds the ray crosses
 	public static bool Raycast(Ray r, out RaycastHit hit, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers)
 	{
-		var a = RaycastAll(r, max, mask); hit = a.FirstOrDefault(); return a.Length > 0;
+		hit = Engine.SceneObjects().Where(g => g.activeInHierarchy && (mask & 1 << g.layer) != 0).SelectMany(g => g.comps.OfType<Collider>())
+			.Select(c => c.enabled && c.bounds.IntersectRay(r, out float d) && d <= max ? new RaycastHit { collider = c, distance = d } : default)
+			.Where(h => h.collider != null).OrderBy(h => h.distance).FirstOrDefault();
+		return hit.collider != null;
 	}
-	public static bool Raycast(Ray r, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers) => Raycast(r, out _, max, mask);
 }
 
 public static class GeometryUtility
@@ -92,7 +83,6 @@ public struct LayerMask
 	public int value;
 	static readonly Dictionary<int, string> names = new Dictionary<int, string> { { 0, "Default" }, { 1, "TransparentFX" }, { 2, "Ignore Raycast" }, { 4, "Water" }, { 5, "UI" }, { 8, "Analyzing" } };
 	public static int NameToLayer(string n) { foreach (var p in names) if (p.Value == n) return p.Key; return -1; }
-	public static string LayerToName(int l) => names.TryGetValue(l, out var n) ? n : "";
 	public static implicit operator int(LayerMask m) => m.value;
 	public static implicit operator LayerMask(int i) => new LayerMask { value = i };
 }
@@ -122,17 +112,16 @@ public class BoxCollider : Collider { }
 public class Shader : Object
 {
 	static readonly Dictionary<string, Shader> all = new Dictionary<string, Shader>();
-	public static Shader Find(string n) { lock (all) return all.TryGetValue(n, out var s) ? s : all[n] = new Shader { name = n }; }
+	public static Shader Find(string n) { return all.TryGetValue(n, out var s) ? s : all[n] = new Shader { name = n }; }
 }
 
 public class Material : Object
 {
 	public Shader shader { get; set; }
 	public Color color { get; set; } = Color.white;
-	public Texture mainTexture { get; set; }
 	public Material(Shader s) { shader = s; }
 	public Material(Material m) { CopyPropertiesFromMaterial(m); shader = m.shader; name = m.name; }
-	public void CopyPropertiesFromMaterial(Material m) { color = m.color; mainTexture = m.mainTexture; }
+	public void CopyPropertiesFromMaterial(Material m) { color = m.color; }
 	public override string ToString() => name + " (" + shader?.name + ", " + color + ")";
 }
 
@@ -156,9 +145,4 @@ public class Renderer : Component
 public class MeshRenderer : Renderer { }
 
 public class Skybox : Behaviour { public Material material { get; set; } }
-public class Light : Behaviour
-{
-	public float intensity { get; set; } = 1;
-	public Color color { get; set; } = Color.white;
-	public LightShadows shadows { get; set; }
-}
+public class Light : Behaviour { }

@@ -9,7 +9,7 @@ namespace UnityEngine;
 
 internal static class Engine
 {
-	internal class Inv { public MonoBehaviour mb; public string name; public float at, rate; }
+	internal class Inv { public MonoBehaviour mb; public string name; public float at; }
 	internal static List<Transform> roots = new List<Transform>();
 	internal static List<Inv> invokes = new List<Inv>();
 	internal static List<Coroutine> coroutines = new List<Coroutine>();
@@ -38,7 +38,7 @@ internal static class Engine
 				.FirstOrDefault(i => i.Name == name && i.GetParameters().Length == args && !i.IsGenericMethodDefinition);
 		return cache[(t, name, args)] = m;
 	}
-	internal static object Call(object o, string name, object arg = null, bool hasArg = false) => Call(o, name, hasArg ? arg : NoArg, out _);
+	static object Call(object o, string name) => Call(o, name, NoArg, out _);
 	static object Call(object o, string name, object arg, out bool found)
 	{
 		var m = arg != NoArg ? Find(o.GetType(), name, 1) : null;
@@ -58,13 +58,13 @@ internal static class Engine
 				if (c.m_Destroyed) continue;
 				var r = Call(c, name, arg, out bool f);
 				any |= f;
-				if (r is IEnumerator e) StartCoroutine(c, e, null);
+				if (r is IEnumerator e) StartCoroutine(c, e);
 			}
 		if (!any && opt == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
 	}
 	static void Msg(MonoBehaviour m, string name)
 	{
-		if (Find(m.GetType(), name, 0) != null && Call(m, name) is IEnumerator e && m.m_Go.activeInHierarchy) StartCoroutine(m, e, null);
+		if (Call(m, name) is IEnumerator e && m.m_Go.activeInHierarchy) StartCoroutine(m, e);
 	}
 
 	// ---- lifecycle
@@ -81,9 +81,8 @@ internal static class Engine
 	}
 	static void Sleep(MonoBehaviour m)
 	{
-		if (!m.m_Live) return;
-		m.m_Live = false; Msg(m, "OnDisable");
-		coroutines.RemoveAll(c => c.owner == (object)m);
+		if (m.m_Live) { m.m_Live = false; Msg(m, "OnDisable"); }
+		coroutines.RemoveAll(c => c.owner == (object)m);   // deactivation stops them, also on a disabled component
 	}
 	internal static void EnabledChanged(MonoBehaviour m)
 	{
@@ -114,10 +113,9 @@ internal static class Engine
 	}
 
 	// ---- Instantiate: deep copy; references to the original's own objects point to the copy's
-	internal static Object Clone(Object o, Vector3? pos, Quaternion? rot, Transform parent)
+	internal static Object Clone(Object o, Transform parent)
 	{
 		if (o == null) throw new ArgumentException("The Object you want to instantiate is null.");
-		if (o is Material mat) return new Material(mat) { name = mat.name + "(Clone)" };
 		if (!(o is GameObject) && !(o is Component)) { var k = o.CloneRaw(); k.name = o.name + "(Clone)"; return k; }
 		var src = o as GameObject ?? ((Component)o).gameObject;
 		var map = new Dictionary<object, object>();
@@ -126,9 +124,8 @@ internal static class Engine
 		copy.name = src.name + "(Clone)";
 		copy.scene = true; roots.Add(copy.transform);
 		var t = copy.transform;
-		if (parent != null) t.SetParent(parent, pos != null);
-		if (pos != null) { t.position = pos.Value; t.rotation = rot.Value; }
-		else if (parent == null) { t.lp = src.transform.position; t.lr = src.transform.rotation; }
+		if (parent != null) t.SetParent(parent, false);
+		else { t.lp = src.transform.position; t.lr = src.transform.rotation; }
 		if (copy.activeInHierarchy) Activate(copy, true);
 		return (Object)map[o];
 	}
@@ -163,11 +160,11 @@ internal static class Engine
 	}
 
 	// ---- coroutines and invokes
-	internal static Coroutine StartCoroutine(MonoBehaviour m, IEnumerator e, string method)
+	internal static Coroutine StartCoroutine(MonoBehaviour m, IEnumerator e)
 	{
 		if (e == null) return null;
 		if (m.m_Go == null || !m.m_Go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the the game object '" + m.name + "' is inactive!"); return null; }
-		var c = new Coroutine { owner = m, root = e, method = method };
+		var c = new Coroutine { owner = m };
 		c.stack.Push(e); coroutines.Add(c);
 		Step(c);
 		return c;
@@ -194,25 +191,21 @@ internal static class Engine
 		var w = c.wait;
 		if (w is WaitForEndOfFrame) return eof;
 		if (eof || c.frame == frame) return false;
-		return w switch { WaitForSeconds => Time.t >= c.until, Coroutine o => o.done, WWW x => x.isDone, AsyncOperation op => op.isDone, _ => true };
+		return w switch { WaitForSeconds => Time.t >= c.until, Coroutine o => o.done, WWW x => x.isDone, _ => true };
 	}
 	static void RunCoroutines(bool eof)
 	{
 		foreach (var c in coroutines.ToArray())
 			if (!c.done && coroutines.Contains(c) && !c.owner.m_Destroyed && c.owner.m_Go.activeInHierarchy && Ready(c, eof)) Step(c);
 	}
-	internal static void StopCoroutines(MonoBehaviour m, Func<Coroutine, bool> f)
-	{
-		foreach (var c in coroutines.Where(c => c.owner == (object)m && f(c)).ToList()) { c.done = true; coroutines.Remove(c); }
-	}
 	static void RunInvokes()
 	{
 		foreach (var i in invokes.ToArray())
 		{
 			if (!invokes.Contains(i) || Time.time < i.at - 1e-4f) continue;
-			if (i.rate > 0) i.at += i.rate; else invokes.Remove(i);
+			invokes.Remove(i);
 			if (Find(i.mb.GetType(), i.name, 0) == null) Debug.LogError("Trying to Invoke method: " + i.mb.GetType().Name + "." + i.name + " couldn't be called.");
-			else if (Call(i.mb, i.name) is IEnumerator e) StartCoroutine(i.mb, e, null);
+			else if (Call(i.mb, i.name) is IEnumerator e) StartCoroutine(i.mb, e);
 		}
 	}
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine;
 
-public class GUIContent { public string text = ""; public GUIContent() { } public GUIContent(string t) { text = t; } }
+public class GUIContent { }
 public sealed class GUISkin : Object { }
 public sealed class GUILayoutOption { }
 
@@ -20,7 +20,7 @@ public class GUI
 	internal static void Clear() { click = null; slides.Clear(); skin = null; }
 	internal static void BeginPass() { passClick = click; click = null; slider = 0; rec = new List<GuiControl>(); changed = false; }
 	internal static void EndPass() { Host.Controls.Clear(); Host.Controls.AddRange(rec); }
-	internal static void Rec(string kind, string text, object v = null) => rec.Add(new GuiControl { Kind = kind, Text = text ?? "", Value = v, Enabled = enabled });
+	internal static void Rec(string kind, string text, object v = null) => rec.Add(new GuiControl { Kind = kind, Text = text ?? "", Value = v });
 	static bool Hit(string text)
 	{
 		if (!enabled || passClick == null || passClick != (text ?? "")) return false;
@@ -48,7 +48,6 @@ public class GUI
 	public static bool Toggle(Rect r, bool v, string t) => Tog(v, t);
 	public static int Toolbar(Rect r, int sel, string[] items) => Choose("Toolbar", sel, items);
 	public static int SelectionGrid(Rect r, int sel, string[] items, int xCount) => Choose("SelectionGrid", sel, items);
-	public static float HorizontalSlider(Rect r, float v, float a, float b) => Slide("HorizontalSlider", v, a, b);
 	public static float VerticalSlider(Rect r, float v, float a, float b) => Slide("VerticalSlider", v, a, b);
 	public static Rect Window(int id, Rect r, WindowFunction f, string t) { Rec("Window", t); f(id); return r; }
 	public static Vector2 BeginScrollView(Rect r, Vector2 p, Rect view) => p;
@@ -57,12 +56,9 @@ public class GUI
 
 public class GUILayout
 {
-	public static GUILayoutOption Width(float w) => new GUILayoutOption();
-	public static GUILayoutOption Height(float h) => new GUILayoutOption();
 	public static GUILayoutOption ExpandWidth(bool e) => new GUILayoutOption();
 	public static void Label(string t, params GUILayoutOption[] o) => GUI.Rec("Label", t);
 	public static bool Button(string t, params GUILayoutOption[] o) => GUI.Press(t);
-	public static bool Toggle(bool v, string t, params GUILayoutOption[] o) => GUI.Tog(v, t);
 	public static float HorizontalSlider(float v, float a, float b, params GUILayoutOption[] o) => GUI.Slide("HorizontalSlider", v, a, b);
 	public static void Space(float p) { }
 	public static void FlexibleSpace() { }

@@ -6,11 +6,7 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public class GuiControl
-{
-	public string Kind, Text; public object Value; public bool Enabled = true;
-	public override string ToString() => Kind + " \"" + Text + "\"" + (Value != null ? " = " + Value : "") + (Enabled ? "" : " (disabled)");
-}
+public class GuiControl { public string Kind, Text; public object Value; }
 
 public static class Host
 {
@@ -31,14 +27,13 @@ public static class Host
 		Engine.Reset();
 		if (!chosen) folder = Path.Combine(Path.GetTempPath(), "unity-host-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 		Directory.CreateDirectory(Application.persistentDataPath); Directory.CreateDirectory(Application.temporaryCachePath);
-		Time.t = 0; Input.Clear(); GUI.Clear(); Controls.Clear(); PlayerPrefs.Load(); Random.Reset();
+		Time.t = 0; Input.Clear(); GUI.Clear(); Controls.Clear(); PlayerPrefs.Load();
 		QualitySettings.level = 5; PointerOverUI = false; Internet = true; Platform = RuntimePlatform.Android; WebCams = 0; QuitRequested = false;
 		Resetting?.Invoke();
 	}
 	public static void Frame() => Engine.Frame();
 	public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 	public static void Seconds(float s) => Frames((int)Math.Ceiling(s * 60 - 1e-4));
-	public static void Quit() { Application.Quit(); Engine.QuitMessages(); }   // Application.Quit, then OnApplicationQuit at once
 	public static void SetKey(KeyCode key, bool held) => Input.SetKey(key, held);
 	public static void SetMouse(Vector2 position, bool leftButton) => Input.SetMouse(position, leftButton);
 	public static void Scroll(float delta) => Input.scrollNext += delta;
@@ -61,7 +56,6 @@ public static class Time
 	internal static double t;
 	public static float time => (float)t;
 	public static float deltaTime => 1f / 60;
-	public static int frameCount => Engine.frame;
 }
 
 public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
@@ -104,7 +98,6 @@ public static class PlayerPrefs
 	public static void SetInt(string k, int v) => Set(k, "i" + v);
 	public static string GetString(string k, string def = "") => Get(k, 's') ?? def;
 	public static int GetInt(string k, int def = 0) => Get(k, 'i') is string v ? int.Parse(v) : def;
-	public static bool HasKey(string k) => d.ContainsKey(k);
 }
 
 public static class SystemInfo
@@ -127,7 +120,7 @@ public static class Screen
 	public static int height => 720;
 	public static int sleepTimeout { get; set; }
 }
-public sealed class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+public sealed class SleepTimeout { public const int NeverSleep = -1; }
 
 public static class QualitySettings
 {

@@ -9,18 +9,13 @@ public struct Vector2
 	public float x, y;
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 	public static Vector2 zero => new Vector2(0, 0);
-	public static Vector2 one => new Vector2(1, 1);
 	public float magnitude => (float)Math.Sqrt(x * x + y * y);
 	public float sqrMagnitude => x * x + y * y;
-	public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 	public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 	public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 	public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-	public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
 	public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-	public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-	public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 	public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
 	public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 	public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
@@ -34,14 +29,12 @@ public struct Vector3
 {
 	public float x, y, z;
 	public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-	public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 	public float this[int i] { get => i == 0 ? x : i == 1 ? y : z; set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; } }
 	public static Vector3 zero => new Vector3(0, 0, 0);
 	public static Vector3 one => new Vector3(1, 1, 1);
 	public static Vector3 up => new Vector3(0, 1, 0);
 	public static Vector3 down => new Vector3(0, -1, 0);
 	public static Vector3 right => new Vector3(1, 0, 0);
-	public static Vector3 left => new Vector3(-1, 0, 0);
 	public static Vector3 forward => new Vector3(0, 0, 1);
 	public static Vector3 back => new Vector3(0, 0, -1);
 	public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
@@ -51,7 +44,6 @@ public struct Vector3
 	public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 	public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 	public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 	public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
 	public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
 	public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -126,23 +118,15 @@ public static class Mathf
 	public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Infinity = float.PositiveInfinity;
 	public static float Abs(float f) => Math.Abs(f);
 	public static float Clamp(float v, float a, float b) => v < a ? a : v > b ? b : v;
-	public static int Clamp(int v, int a, int b) => v < a ? a : v > b ? b : v;
 	public static float Clamp01(float v) => Clamp(v, 0, 1);
 	public static float Min(float a, float b) => a < b ? a : b;
-	public static int Min(int a, int b) => a < b ? a : b;
-	public static float Max(float a, float b) => a > b ? a : b;
-	public static int Max(int a, int b) => a > b ? a : b;
-	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 	public static float DeltaAngle(float a, float b) { float d = Repeat(b - a, 360); return d > 180 ? d - 360 : d; }
 	public static float Sin(float f) => (float)Math.Sin(f);
 	public static float Cos(float f) => (float)Math.Cos(f);
 	public static float Tan(float f) => (float)Math.Tan(f);
-	public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-	public static float Sqrt(float f) => (float)Math.Sqrt(f);
 	public static float Pow(float f, float p) => (float)Math.Pow(f, p);
 	public static float Round(float f) => (float)Math.Round(f);
 	public static float Repeat(float t, float len) => Clamp(t - (float)Math.Floor(t / len) * len, 0, len);
-	public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-6f);
 }
 
 public struct Color
@@ -150,12 +134,8 @@ public struct Color
 	public float r, g, b, a;
 	public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 	public static Color white => new Color(1, 1, 1);
-	public static Color black => new Color(0, 0, 0);
-	public static Color red => new Color(1, 0, 0);
 	public static Color green => new Color(0, 1, 0);
 	public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
-	public static Color clear => new Color(0, 0, 0, 0);
-	public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
 	public static bool operator ==(Color c, Color d) => c.r == d.r && c.g == d.g && c.b == d.b && c.a == d.a;
 	public static bool operator !=(Color c, Color d) => !(c == d);
 	public override bool Equals(object o) => o is Color c && this == c;
@@ -167,7 +147,6 @@ public struct Rect
 {
 	public float x, y, width, height;
 	public Rect(float x, float y, float w, float h) { this.x = x; this.y = y; width = w; height = h; }
-	public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
 	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 }
 
@@ -175,12 +154,9 @@ public struct Bounds
 {
 	public Vector3 center, extents;
 	public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-	public Vector3 size => extents * 2;
 	public Vector3 min => center - extents;
 	public Vector3 max => center + extents;
 	public void Encapsulate(Vector3 p) { Vector3 a = Vector3.Min(min, p), b = Vector3.Max(max, p); extents = (b - a) * 0.5f; center = a + extents; }
-	public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-	public bool Contains(Vector3 p) => p == Vector3.Max(min, Vector3.Min(max, p));
 	public bool IntersectRay(Ray ray, out float distance)
 	{
 		float t0 = float.NegativeInfinity, t1 = float.PositiveInfinity; distance = 0;
@@ -203,7 +179,6 @@ public struct Ray
 	public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; d = direction.normalized; }
 	public Vector3 origin { get; set; }
 	public Vector3 direction { get => d; set => d = value.normalized; }
-	public Vector3 GetPoint(float t) => origin + d * t;
 	public override string ToString() => "Origin: " + origin + ", Dir: " + d;
 }
 
@@ -212,18 +187,6 @@ public struct Plane
 	public Vector3 normal; public float distance;
 	public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
 	public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
-	public bool Raycast(Ray r, out float enter)
-	{
-		float v = Vector3.Dot(r.direction, normal);
-		enter = Math.Abs(v) < 1e-12f ? 0 : -GetDistanceToPoint(r.origin) / v; return enter > 0;
-	}
 }
 
-public static class Random
-{
-	static System.Random rng = new System.Random(0);
-	internal static void Reset() => rng = new System.Random(0);
-	public static float value => (float)rng.NextDouble();
-	public static float Range(float a, float b) => a + (float)rng.NextDouble() * (b - a);
-	public static int Range(int a, int b) => b <= a ? a : rng.Next(a, b);
-}
+public static class Random { }   // only named (GUIController's using alias)

@@ -10,7 +10,6 @@ using StbImageWriteSharp;
 namespace UnityEngine;
 
 public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 public enum AnimationPlayMode { Stop, Queue, Mix }
 
 public class Texture : Object
@@ -31,14 +30,9 @@ public class Texture2D : Texture
 	byte[] Encode(Action<ImageWriter, Stream> w) { var m = new MemoryStream(); w(new ImageWriter(), m); return m.ToArray(); }
 	public byte[] EncodeToPNG() => Encode((w, s) => w.WritePng(px, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, s));
 	public byte[] EncodeToJPG(int quality = 75) => Encode((w, s) => w.WriteJpg(px, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, s, quality));
-	public void Apply() { }
 }
 
-public class Sprite : Object
-{
-	public Texture2D texture { get; private set; }
-	public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) => new Sprite { texture = t, name = t?.name ?? "" };
-}
+public class Sprite : Object { }
 
 public struct WebCamDevice { public string name { get; internal set; } }
 public class WebCamTexture : Texture
@@ -56,16 +50,10 @@ public class AnimationClip : Object
 
 public class AnimationState : TrackedReference
 {
-	internal Animation owner; internal double start; internal bool playing;
+	internal Animation owner; internal AnimationClip clip; internal double start; internal bool playing; internal WrapMode wrapMode;
 	public string name { get; internal set; }
-	public AnimationClip clip { get; internal set; }
-	public float length => clip.length;
-	public float speed { get; set; } = 1;
-	public WrapMode wrapMode { get; set; }
-	public bool enabled { get { owner.Tick(); return playing; } set { if (value) Begin(Time.t); else playing = false; } }
-	public float time { get { owner.Tick(); return playing ? (float)((Time.t - start) * speed) : 0; } }
 	internal void Begin(double t) { start = t; playing = true; }
-	internal double End => start + (speed > 0 ? length / speed : double.MaxValue);
+	internal double End => start + clip.length;
 	internal bool Loops => (wrapMode == WrapMode.Default ? owner.wrapMode : wrapMode) is WrapMode.Loop or WrapMode.PingPong or WrapMode.ClampForever;
 }
 
@@ -74,12 +62,11 @@ public class Animation : Behaviour, IEnumerable
 {
 	List<AnimationState> states = new List<AnimationState>();
 	List<string> queue = new List<string>();
-	public AnimationClip clip { get; set; }
 	public WrapMode wrapMode { get; set; }
 	internal override void OnCloned()
 	{
 		var old = states; states = new List<AnimationState>(); queue = new List<string>(queue);
-		foreach (var s in old) states.Add(new AnimationState { owner = this, name = s.name, clip = s.clip, speed = s.speed, wrapMode = s.wrapMode, start = s.start, playing = s.playing });
+		foreach (var s in old) states.Add(new AnimationState { owner = this, name = s.name, clip = s.clip, wrapMode = s.wrapMode, start = s.start, playing = s.playing });
 	}
 	internal void Tick()
 	{
@@ -99,13 +86,11 @@ public class Animation : Behaviour, IEnumerable
 	{
 		states.RemoveAll(s => s.name == n);
 		states.Add(new AnimationState { owner = this, name = n, clip = c, wrapMode = c.wrapMode });
-		clip ??= c;
 	}
 	public AnimationClip GetClip(string n) => this[n]?.clip;
 	public bool isPlaying { get { Tick(); return states.Any(s => s.playing); } }
 	public bool IsPlaying(string n) { Tick(); return this[n]?.playing == true; }
-	public bool Play() => clip != null && Play(states.FirstOrDefault(s => s.clip == clip)?.name ?? clip.name);
-	public bool Play(string n, PlayMode m = PlayMode.StopSameLayer)
+	public bool Play(string n)
 	{
 		var s = this[n]; if (s == null) { Debug.LogWarning("The animation state " + n + " could not be played because it couldn't be found!"); return false; }
 		Stop(); s.Begin(Time.t); return true;
@@ -129,7 +114,6 @@ public class Animator : Behaviour { public Avatar avatar { get; set; } }
 public class AudioClip : Object
 {
 	public float length { get; private set; } = 1;   // a placeholder clip (no sound data) lasts 1 s
-	public static AudioClip Create(string name, int samples, int channels, int frequency, bool stream) => new AudioClip { name = name, length = (float)samples / frequency };
 }
 // plays for the clip's length on simulated time (looping keeps it playing); no sound
 public class AudioSource : Behaviour
@@ -148,7 +132,6 @@ public class ParticleSystem : Component
 {
 	public bool isPlaying { get; private set; } = true;
 	public void Play() => isPlaying = true;
-	public void Stop() => isPlaying = false;
 }
 
 public class GUIText : Behaviour { public string text { get; set; } = ""; }

@@ -35,12 +35,7 @@ public class Object
 	public static Object[] FindObjectsOfType(Type t) => Engine.SceneObjects().Where(g => g.activeInHierarchy)
 		.SelectMany(g => g.comps.Prepend<Object>(g)).Where(c => t.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)).ToArray();
 	public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-	public static Object Instantiate(Object o) => Engine.Clone(o, null, null, null);
-	public static Object Instantiate(Object o, Vector3 p, Quaternion r) => Engine.Clone(o, p, r, null);
-	public static Object Instantiate(Object o, Transform parent) => Engine.Clone(o, null, null, parent);
-	public static T Instantiate<T>(T o) where T : Object => (T)Engine.Clone(o, null, null, null);
-	public static T Instantiate<T>(T o, Vector3 p, Quaternion r) where T : Object => (T)Engine.Clone(o, p, r, null);
-	public static T Instantiate<T>(T o, Transform parent) where T : Object => (T)Engine.Clone(o, null, null, parent);
+	public static Object Instantiate(Object o, Transform parent) => Engine.Clone(o, parent);
 }
 
 public sealed class GameObject : Object
@@ -68,7 +63,6 @@ public sealed class GameObject : Object
 		bool was = activeInHierarchy; self = v;
 		if (was != activeInHierarchy) Engine.Activate(this, !was);
 	}
-	public bool CompareTag(string t) => tag == t;
 	public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 	public Component AddComponent(Type t)
 	{
@@ -81,12 +75,9 @@ public sealed class GameObject : Object
 	public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 	public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 	internal IEnumerable<GameObject> Tree(bool inactive) { if (inactive || activeInHierarchy) { yield return this; foreach (var k in transform.kids.ToArray()) foreach (var g in k.gameObject.Tree(inactive)) yield return g; } }
-	public T GetComponentInChildren<T>(bool inactive = false) => GetComponentsInChildren<T>(inactive).FirstOrDefault();
 	public T[] GetComponentsInChildren<T>(bool inactive = false) => Tree(inactive || !transform.root.gameObject.scene).SelectMany(g => g.comps).OfType<T>().ToArray();
-	public T GetComponentInParent<T>() { for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; } return default; }
 	public void SendMessage(string m, object a = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) => Engine.Send(new[] { this }, m, a, o);
 	public void SendMessage(string m, SendMessageOptions o) => SendMessage(m, null, o);
-	public void BroadcastMessage(string m, object a = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) => Engine.Send(Tree(false).ToArray(), m, a, o);
 	// "/A/B" from a root, "A/B" or "B" anywhere; active objects only
 	public static GameObject Find(string path)
 	{
@@ -107,17 +98,10 @@ public class Component : Object
 	internal GameObject m_Go;
 	public GameObject gameObject => m_Go;
 	public Transform transform => m_Go?.transform;
-	public string tag { get => m_Go.tag; set => m_Go.tag = value; }
-	public bool CompareTag(string t) => m_Go.tag == t;
-	public Component GetComponent(Type t) => m_Go.GetComponent(t);
 	public T GetComponent<T>() => m_Go.GetComponent<T>();
-	public T[] GetComponents<T>() => m_Go.GetComponents<T>();
-	public T GetComponentInChildren<T>(bool inactive = false) => m_Go.GetComponentInChildren<T>(inactive);
 	public T[] GetComponentsInChildren<T>(bool inactive = false) => m_Go.GetComponentsInChildren<T>(inactive);
-	public T GetComponentInParent<T>() => m_Go.GetComponentInParent<T>();
 	public void SendMessage(string m, object a = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) => m_Go.SendMessage(m, a, o);
 	public void SendMessage(string m, SendMessageOptions o) => m_Go.SendMessage(m, o);
-	public void BroadcastMessage(string m, object a = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) => m_Go.BroadcastMessage(m, a, o);
 }
 
 public class Behaviour : Component
@@ -131,18 +115,10 @@ public class MonoBehaviour : Behaviour
 {
 	internal bool m_Awoken, m_Started, m_Live;
 	public static void print(object m) => Debug.Log(m);
-	public Coroutine StartCoroutine(IEnumerator e) => Engine.StartCoroutine(this, e, null);
-	public Coroutine StartCoroutine(string m, object a = null) => Engine.Call(this, m, a, a != null) is IEnumerator e ? Engine.StartCoroutine(this, e, m) : null;
-	public void StopCoroutine(IEnumerator e) => Engine.StopCoroutines(this, c => c.root == e);
-	public void StopCoroutine(Coroutine r) => Engine.StopCoroutines(this, c => c == r);
-	public void StopCoroutine(string m) => Engine.StopCoroutines(this, c => c.method == m);
-	public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
-	public void Invoke(string m, float t) => InvokeRepeating(m, t, -1);
-	public void InvokeRepeating(string m, float t, float rate) => Engine.invokes.Add(new Engine.Inv { mb = this, name = m, at = Time.time + t, rate = rate });
+	public Coroutine StartCoroutine(IEnumerator e) => Engine.StartCoroutine(this, e);
+	public void Invoke(string m, float t) => Engine.invokes.Add(new Engine.Inv { mb = this, name = m, at = Time.time + t });
 	public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.mb == (object)this);
 	public void CancelInvoke(string m) => Engine.invokes.RemoveAll(i => i.mb == (object)this && i.name == m);
-	public bool IsInvoking() => Engine.invokes.Any(i => i.mb == (object)this);
-	public bool IsInvoking(string m) => Engine.invokes.Any(i => i.mb == (object)this && i.name == m);
 }
 
 public class Transform : Component, IEnumerable
@@ -159,7 +135,7 @@ public class Transform : Component, IEnumerable
 	public Quaternion rotation { get => p == null ? lr : p.rotation * lr; set => lr = p == null ? value : Quaternion.Inverse(p.rotation) * value; }
 	public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 	public Vector3 lossyScale => p == null ? ls : Vector3.Scale(p.lossyScale, ls);
-	public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+	public Vector3 forward => rotation * Vector3.forward;
 	public Vector3 right => rotation * Vector3.right;
 	public Vector3 up => rotation * Vector3.up;
 	public Transform parent { get => p; set => SetParent(value, true); }
@@ -188,12 +164,8 @@ public class Transform : Component, IEnumerable
 		v = Quaternion.Inverse(lr) * (v - lp);
 		return new Vector3(ls.x != 0 ? v.x / ls.x : 0, ls.y != 0 ? v.y / ls.y : 0, ls.z != 0 ? v.z / ls.z : 0);
 	}
-	public Vector3 TransformDirection(Vector3 d) => rotation * d;
-	public void Translate(Vector3 v, Space s = Space.Self) => position += s == Space.Self ? TransformDirection(v) : v;
-	public void Rotate(Vector3 e, Space s = Space.Self) => Turn(Quaternion.Euler(e), s);
-	public void Rotate(float x, float y, float z, Space s = Space.Self) => Turn(Quaternion.Euler(x, y, z), s);
-	public void Rotate(Vector3 axis, float angle, Space s = Space.Self) => Turn(Quaternion.AngleAxis(angle, axis), s);
-	void Turn(Quaternion q, Space s) { if (s == Space.Self) lr = lr * q; else rotation = q * rotation; }
+	public void Translate(Vector3 v, Space s = Space.Self) => position += s == Space.Self ? rotation * v : v;
+	public void Rotate(Vector3 axis, float angle, Space s = Space.Self) { var q = Quaternion.AngleAxis(angle, axis); if (s == Space.Self) lr = lr * q; else rotation = q * rotation; }
 	public void RotateAround(Vector3 point, Vector3 axis, float angle)
 	{
 		var q = Quaternion.AngleAxis(angle, axis);
@@ -215,7 +187,7 @@ public class Transform : Component, IEnumerable
 public class YieldInstruction { }
 public class Coroutine : YieldInstruction
 {
-	internal MonoBehaviour owner; internal IEnumerator root; internal string method;
+	internal MonoBehaviour owner;
 	internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 	internal object wait; internal double until; internal int frame; internal bool done;
 }

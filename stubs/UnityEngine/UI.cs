@@ -12,14 +12,11 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		internal abstract UnityEventBase Copy();
-		public abstract void RemoveAllListeners();
 	}
 	public abstract class UnityEventOf<D> : UnityEventBase where D : Delegate
 	{
 		internal List<D> calls = new List<D>();
 		public void AddListener(D a) => calls.Add(a);
-		public void RemoveListener(D a) => calls.Remove(a);
-		public override void RemoveAllListeners() => calls.Clear();
 		internal override UnityEventBase Copy() { var c = (UnityEventOf<D>)MemberwiseClone(); c.calls = new List<D>(calls); return c; }
 	}
 	public class UnityEvent : UnityEventOf<UnityAction> { public void Invoke() { foreach (var c in calls.ToArray()) c(); } }
@@ -28,10 +25,8 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-	public interface IEventSystemHandler { }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public class BaseEventData { public BaseEventData(EventSystem eventSystem) { } }
-	public class PointerEventData : BaseEventData { public PointerEventData(EventSystem eventSystem) : base(eventSystem) { } }
+	public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+	public class PointerEventData { public PointerEventData(EventSystem eventSystem) { } }
 	public class UIBehaviour : MonoBehaviour { public virtual bool IsActive() => isActiveAndEnabled; }
 	public class EventSystem : UIBehaviour
 	{
@@ -101,9 +96,8 @@ namespace UnityEngine.UI
 		public class SliderEvent : UnityEvent<float> { }
 		float v;
 		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-		public float minValue { get; set; }
 		public float maxValue { get; set; } = 1;
-		public float value { get => v; set { var x = Mathf.Clamp(value, minValue, maxValue); if (x == v) return; v = x; onValueChanged.Invoke(x); } }
+		public float value { get => v; set { var x = Mathf.Clamp(value, 0, maxValue); if (x == v) return; v = x; onValueChanged.Invoke(x); } }
 	}
 	public class ScrollRect : UIBehaviour { }
 }

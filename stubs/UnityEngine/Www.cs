@@ -11,11 +11,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine;
 
-public class AsyncOperation : YieldInstruction
-{
-	public bool isDone => true;
-	public float progress => 1;
-}
+public class AsyncOperation : YieldInstruction { public float progress => 1; }   // nothing makes one
 
 public sealed class WWWForm
 {
@@ -30,7 +26,7 @@ public sealed class WWWForm
 		if (files.Count == 0) return new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.name, f.value)));
 		var m = new MultipartFormDataContent();
 		foreach (var f in fields) m.Add(new StringContent(f.value), f.name);
-		foreach (var f in files) m.Add(new ByteArrayContent(f.data), f.name, "file.dat");
+		foreach (var f in files) m.Add(new ByteArrayContent(f.data), f.name, f.name + ".dat");   // Unity's default file name
 		return m;
 	}
 }
@@ -78,7 +74,6 @@ public class WWW : IDisposable
 		}
 	}
 	public float progress => isDone ? 1 : (float)((Time.t - start) / 0.5);
-	public byte[] bytes => isDone ? body : new byte[0];
 	public string text => isDone ? Encoding.UTF8.GetString(body) : "";
 	public string error => isDone ? err : null;
 	public Dictionary<string, string> responseHeaders => isDone ? hdr : new Dictionary<string, string>();
@@ -141,5 +136,4 @@ public static class Resources
 {
 	// a Material gives a blank one named after the path's last part (skyboxes); nothing else is packed
 	public static Object Load(string path, Type t) => t == typeof(Material) ? new Material(Shader.Find("Skybox/6 Sided")) { name = path.Split('/').Last() } : null;
-	public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 }
