@@ -72,7 +72,7 @@ public static class CTools
 
 	public static string GetUniqueId()
 	{
-		return SystemInfo.deviceUniqueIdentifier;
+		return GetDeviceID();
 	}
 
 	public static void LogException(Exception ex)
