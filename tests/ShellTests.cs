@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -61,8 +62,13 @@ public class ShellTests
         Assert.False(Active("/ARObject/Heart(Clone)/Right_Atrium"));
         Try("Analyze", "tap 600 250");
 
+        // The player's commands pass no purchase check: each is refused.
+        Do("set - AndroidInAppPurchaseManager.succeedNext true", "call - AndroidInAppPurchaseManager.SucceedNextPurchase",
+            "call /ElabController CElabController.reportPurchaseToServer full_access_heart 0 USD x y", "set - GUIController.FULL_ACCESS true");
+        Assert.Equal(4, Log.Count(l => l.StartsWith("ERROR: set -") || l.StartsWith("ERROR: call ")));
         Do(Bar + "Peel", "press /ProductInfoCanvas/Buy", "frames 5");
         Assert.True(Logged("Product Purchase Failed"));
+        Assert.False(Logged("DIGIAPP_ACT_N"));
         Assert.False(GUIController.FULL_ACCESS);
         Assert.True(Active(PI));
         Do("key Escape", Bar + "Glassy");

@@ -24,6 +24,7 @@ namespace Player
     public class Shell
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        const BindingFlags Pub = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         static readonly Assembly[] Asms = { typeof(GameObject).Assembly, typeof(GUIController).Assembly };
         readonly string scenesDir;
@@ -273,25 +274,25 @@ namespace Player
 
         // --- members ---
 
+        // Public members only; `-` sets a device setting (a static member of a stand-in), never the app's own state.
         void Set(string path, string spec, string value)
         {
             var (t, name) = Spec(spec);
+            if (path == "-" && t.Assembly == typeof(GUIController).Assembly) throw new Exception("not a device setting: " + spec);
             var target = path == "-" ? null : Target(Find(path), t);
-            for (var k = t; k != null; k = k.BaseType)
-            {
-                var f = k.GetField(name, Any | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, Conv(value, f.FieldType)); return; }
-                var p = k.GetProperty(name, Any | BindingFlags.DeclaredOnly);
-                if (p != null) { p.SetValue(target, Conv(value, p.PropertyType)); return; }
-            }
+            var flags = BindingFlags.Public | (target == null ? BindingFlags.Static : BindingFlags.Instance);
+            var f = t.GetField(name, flags);
+            if (f != null) { f.SetValue(target, Conv(value, f.FieldType)); return; }
+            var p = t.GetProperty(name, flags);
+            if (p?.GetSetMethod() != null) { p.SetValue(target, Conv(value, p.PropertyType)); return; }
             throw new Exception("no member " + spec);
         }
 
-        static MethodInfo Method(Type t, string name, int n)
+        static MethodInfo Method(Type t, string name, int n, BindingFlags flags = Any)
         {
             for (var k = t; k != null; k = k.BaseType)
             {
-                var m = k.GetMethods(Any | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == n);
+                var m = k.GetMethods(flags | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name && !x.IsSpecialName && x.GetParameters().Length == n);
                 if (m != null) return m;
             }
             return null;
@@ -299,31 +300,32 @@ namespace Player
 
         object[] Args(MethodInfo m, string[] args) => m.GetParameters().Select((p, i) => Conv(args[i], p.ParameterType)).ToArray();
 
+        // A public method of the object at PATH, or a static one (`-`).
         void Call(string path, string spec, string[] args)
         {
             var (t, name) = Spec(spec);
             var target = path == "-" ? null : Target(Find(path), t);
-            var m = Method(t, name, args.Length) ?? throw new Exception("no method " + spec);
+            var m = Method(t, name, args.Length, BindingFlags.Public | (path == "-" ? BindingFlags.Static : BindingFlags.Instance)) ?? throw new Exception("no method " + spec);
             var r = m.Invoke(target, Args(m, args));
             if (r is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
             else if (m.ReturnType != typeof(void)) Out(spec + " = " + Fmt(r));
         }
 
         // SendMessage, the argument typed after the receiving method; more than one argument calls
-        // the method directly (a Unity button can pass only one).
+        // a public method directly (a Unity button can pass only one).
         void Send(GameObject go, string name, string[] args)
         {
             if (args.Length == 0) { go.SendMessage(name); return; }
             foreach (var c in go.GetComponents<MonoBehaviour>())
             {
-                var m = Method(c.GetType(), name, args.Length);
+                var m = Method(c.GetType(), name, args.Length, args.Length == 1 ? Any : Pub);
                 if (m == null) continue;
                 var v = Args(m, args);
                 if (args.Length == 1) go.SendMessage(name, v[0]);
                 else if (m.Invoke(c, v) is IEnumerator e) c.StartCoroutine(e);
                 return;
             }
-            var g = Method(typeof(GameObject), name, args.Length);     // e.g. SetActive, as Unity's buttons may call
+            var g = Method(typeof(GameObject), name, args.Length, Pub);     // e.g. SetActive, as Unity's buttons may call
             if (g != null) g.Invoke(go, Args(g, args));
             else go.SendMessage(name, args[0]);
         }
