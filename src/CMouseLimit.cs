@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The screen area the pointer is confined to (the right half in side-by-side stereo).
+/// The screen area the pointer is confined to (the right half in side-by-side stereo), through the
+/// device's system cursor clip.
 /// </summary>
 public class CMouseLimit
 {
@@ -15,10 +16,12 @@ public class CMouseLimit
         min = pMin;
         max = pMax;
         IsLimiting = true;
+        SystemCursor.Clip(min, max);
     }
 
     public void StopMouseLimit()
     {
         IsLimiting = false;
+        SystemCursor.Release();
     }
 }

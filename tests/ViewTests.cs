@@ -125,10 +125,14 @@ public class ViewTests
         float yaw = orbit.yaw;
         Do("wait 3.5", "drag 700 300 800 300");
         Assert.Equal(yaw, orbit.yaw);
-        Do("wait 0.5", "drag 700 300 800 300");
+        Do("wait 0.5", "drag 100 360 400 360");              // the pointer stays in the right half
+        Assert.Equal(yaw, orbit.yaw);
+        Do("drag 700 300 800 300");
         Assert.NotEqual(yaw, orbit.yaw);
-        Do("press /SBSGUICanvas/Stop");
+        yaw = orbit.yaw;
+        Do("press /SBSGUICanvas/Stop", "drag 100 360 400 360");
         Assert.False(CMouseLimit.Instance.IsLimiting);
+        Assert.NotEqual(yaw, orbit.yaw);
     }
 
     [Fact]

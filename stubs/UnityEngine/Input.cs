@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Input (keys, mouse, scroll, touches set by the Host for the next frame), KeyCode, Touch.
+// Stand-in for the Unity engine: Input (keys, mouse, scroll, touches set by the Host for the next frame, kept inside the
+// system cursor clip), KeyCode, Touch.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,9 +33,9 @@ public static class Input
 	internal static void BeginFrame()
 	{
 		up = new HashSet<KeyCode>(held.Except(next)); held = new HashSet<KeyCode>(next);
-		leftWas = left; left = leftNext; mouse = mouseNext;
+		leftWas = left; left = leftNext; mouse = SystemCursor.Confine(mouseNext);
 		scroll = scrollNext; scrollNext = 0;
-		touch = touchNext;
+		touch = touchNext.Select(t => { t.deltaPosition = SystemCursor.Confine(t.position) - SystemCursor.Confine(t.position - t.deltaPosition); t.position = SystemCursor.Confine(t.position); return t; }).ToArray();
 	}
 	public static bool GetKey(KeyCode k) => held.Contains(k);
 	public static bool GetKeyUp(KeyCode k) => up.Contains(k);
