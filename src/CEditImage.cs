@@ -12,7 +12,7 @@ public class CEditImage : MonoBehaviour {
 	Texture2D selectedTexture;
 	string savedImagePath;
 
-	void Start () 
+	void OnEnable () 
 	{
 		// Keeps the screen awake while the captured image is being edited.
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
@@ -141,7 +141,7 @@ public class CEditImage : MonoBehaviour {
 	void onImageSaved(string path)
 	{
 		// The handler unsubscribes itself, so each save needs a new subscription. Storing the path
-		// lets Start reload this image the next time the scene opens.
+		// lets OnEnable reload this image the next time the window opens.
 		ScreenshotManager.ScreenshotFinishedSaving -= onImageSaved;
 		Debug.Log ("ANNOTATION SAVED to: " + path);
 		savedImagePath = path;

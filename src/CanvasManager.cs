@@ -36,7 +36,8 @@ public class CanvasManager : MonoBehaviour {
 	public void HideSBSTypeCanvas(){ SBSTypeCanvas.SetActive (false); }
 	public void ShowSBSHelpCanvas(){ SBSHelpCanvas.SetActive (true); }
 	public void ShowFeedbackCanvas(){ FeedbackCanvas.SetActive (true); }
-	public void ShowShareCanvas(){ ShareCanvas.SetActive (true); }
+	// Shown anew each time, so that the share window loads the capture just taken.
+	public void ShowShareCanvas(){ ShareCanvas.SetActive (false); ShareCanvas.SetActive (true); }
 
 	// Closes the panels while a dialog or a capture is on screen, and opens them again after.
 	public void CyvilioClosePanelsCanvas(){ HidePanelsCanvas (); }

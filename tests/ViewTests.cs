@@ -170,15 +170,22 @@ public class ViewTests
         Do("answer yes", "frames 2");
         Assert.True(Active("/ShareCanvas"));
         Assert.Equal(1280, Get<GUITexture>("/ShareCanvas").texture.width);
-        int n = Directory.GetFiles(Uploads).Length;
+        File.WriteAllBytes(Capture(), new Texture2D(4, 4).EncodeToPNG());   // a second capture, told apart by its size
+        Do("answer yes", "frames 2");
+        Assert.Equal(4, Get<GUITexture>("/ShareCanvas").texture.width);
+        var before = Directory.GetFiles(Uploads);
         Do("press /ShareCanvas/Upload");
         Assert.True(Until(() => Logged("WWW RESPONSE: Image uploaded.")));
-        Assert.Equal(n + 1, Directory.GetFiles(Uploads).Length);
+        var sent = new Texture2D(2, 2);
+        sent.LoadImage(File.ReadAllBytes(Directory.GetFiles(Uploads).Except(before).Single()));
+        Assert.Equal(4, sent.width);
         Do("press /ShareCanvas/Share");
-        Assert.True(Logged("UM_ShareUtility.ShareMedia: Gallarel App: Hey! this was shared via Gallarel 3D App (image 1280x720)"));
+        Assert.True(Logged("UM_ShareUtility.ShareMedia: Gallarel App: Hey! this was shared via Gallarel 3D App (image 4x4)"));
         Do("press /ShareCanvas/Back", "frames 2");
         Assert.NotNull(Find("/Tiger"));
         Assert.Null(Find("/Main Camera"));
+        Do("key Escape");
+        Assert.True(Host.QuitRequested);
     }
 
     [Fact]
