@@ -148,11 +148,17 @@ public class ShellTests
         OpenModel();
         Do("press /PanelsCanvas/TopBar/Menu");
         Assert.False(Active(Panels));
-        Do("active /HomeCanvas", "press /HomeCanvas/Gallery");
+        Assert.True(Active("/HomeCanvas"));
+        Do("press /HomeCanvas/Gallery");
         Assert.True(Active(Panels));
         Do("press /PanelsCanvas/TopBar/Menu", "press /HomeCanvas/ModelsPanel/Close", "wait 0.5");
         Assert.True(Active(Panels));
         Assert.False(Active("/HomeCanvas/SubjectsPanel"));
+        Log.Clear();
+        Do("press /HomeCanvas/ModelsPanel/Content/Heart");
+        Assert.True(Until(() => Logged("OnFinishedAllOrders")));
+        Assert.True(Logged("NEED DOWNLOAD: False"));
+        Assert.False(Active("/HomeCanvas"));
     }
 
     [Fact]

@@ -40,7 +40,9 @@ public class ViewTests
         Assert.Equal(0.15f, Model.localScale.x, 3);
         Assert.False(Shown);
         Assert.False(Tracking);
-        Do("wait 1");
+        var arCam = Find("/ARCamera").transform.position;
+        Do("drag 100 100 300 100", "wait 1");
+        Assert.Equal(arCam, Find("/ARCamera").transform.position);   // the AR camera does not orbit
         Assert.True(Tracking);
         Find("/ImageTarget").transform.position = new Vector3(1, 0, 5);
         Do(Left + "3D", "wait 0.5");
