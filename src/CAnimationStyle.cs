@@ -37,7 +37,7 @@ public class CAnimationStyle {
 	}
 
 	public void OnEndAnimation() {
-        // The receiver is optional, so a missing ResetItem handler is not an error.
+        // GUIController puts the item back where it stood.
         GUIController.Instance.SendMessage("ResetItem", mTransform, SendMessageOptions.DontRequireReceiver);
 
 	}
@@ -45,6 +45,7 @@ public class CAnimationStyle {
 	public static CAnimationStyle ApplyAnimation(CAnimation pAnimComponent, Transform pObject, string pJson) {
 
         var aniStyle = new CAnimationStyle(pJson);
+        aniStyle.mTransform = pObject;
 
         return aniStyle;
     }

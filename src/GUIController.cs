@@ -271,6 +271,12 @@ public class GUIController : MonoBehaviour
         CanvasManager.Instance.HidePanelsCanvas();
     }
 
+    // Sent by CAnimationStyle.OnEndAnimation: the animated item goes back where it stood.
+    void ResetItem(Transform item)
+    {
+        mainController.ResetChildPosition(item);
+    }
+
     // Update is called once per frame.
     void LateUpdate()
     {

@@ -28,6 +28,9 @@ public class ToolTests
         Assert.Equal(a + new Vector3(100, 0, 0), S("Aorta"), new V3(0.5f));
         Do("doubletap " + At("Aorta")); Host.Seconds(1);
         Assert.Equal(home, P("Aorta").localPosition, new V3(1e-3f));
+        Do("drag 640 380 740 380");
+        CAnimationStyle.ApplyAnimation(null, P("Aorta"), "{}").OnEndAnimation(); Host.Seconds(1);   // the style's end puts it back
+        Assert.Equal(home, P("Aorta").localPosition, new V3(1e-3f));
         Do("drag 640 380 740 380", "drag " + At("Left_Atrium") + " 900 200", "press /PanelsCanvas/RightHandle");
         Press("PeelUndo"); Host.Seconds(1);
         Assert.Equal(home, P("Aorta").localPosition, new V3(1e-3f));
