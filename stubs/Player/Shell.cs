@@ -32,6 +32,7 @@ namespace Player
         readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         List<GameObject> loading;            // roots made by the scene being loaded: activated at its end
         Touch[] touches = new Touch[0];
+        object last;                         // what the last `call` returned (`call $ ...`)
         public bool Quit;                    // `quit` was given
 
         public Shell(string scenesDir)
@@ -300,15 +301,24 @@ namespace Player
 
         object[] Args(MethodInfo m, string[] args) => m.GetParameters().Select((p, i) => Conv(args[i], p.ParameterType)).ToArray();
 
-        // A public method of the object at PATH, or a static one (`-`).
+        // A public method of the object at PATH, a static one (`-`), one of a plain object of the app made
+        // from JSON (`{...}`) or of the last value returned (`$`). A coroutine runs on its behaviour,
+        // or on one of the running scene, as the app starts its static coroutines.
         void Call(string path, string spec, string[] args)
         {
             var (t, name) = Spec(spec);
-            var target = path == "-" ? null : Target(Find(path), t);
+            var target = path == "-" ? null : path == "$" ? last : path.StartsWith("{") ? FromJson(path, t) : Target(Find(path), t);
+            if (path == "$" && !t.IsInstanceOfType(target)) throw new Exception("the last value is no " + t.Name);
             var m = Method(t, name, args.Length, BindingFlags.Public | (path == "-" ? BindingFlags.Static : BindingFlags.Instance)) ?? throw new Exception("no method " + spec);
             var r = m.Invoke(target, Args(m, args));
-            if (r is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
-            else if (m.ReturnType != typeof(void)) Out(spec + " = " + Fmt(r));
+            if (r is IEnumerator e) (target as MonoBehaviour ?? Object.FindObjectOfType<MonoBehaviour>() ?? throw new Exception("no behaviour to run it on")).StartCoroutine(e);
+            else if (m.ReturnType != typeof(void)) Out(spec + " = " + Fmt(last = r));
+        }
+
+        static object FromJson(string json, Type t)
+        {
+            if (t.Assembly != typeof(GUIController).Assembly || typeof(Object).IsAssignableFrom(t)) throw new Exception("not a plain object of the app: " + t.Name);
+            return System.Text.Json.JsonSerializer.Deserialize(json, t, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
         }
 
         // SendMessage, the argument typed after the receiving method; more than one argument calls
@@ -393,7 +403,7 @@ namespace Player
             return assets[t.Name + ":" + name] = o;
         }
 
-        static string Fmt(object v, bool inner = false)
+        static string Fmt(object v, bool inner = false, int depth = 0)
         {
             switch (v)
             {
@@ -409,11 +419,17 @@ namespace Player
                 case Vector3 w: return "(" + Fmt(w.x) + ", " + Fmt(w.y) + ", " + Fmt(w.z) + ")";
                 case double d: return d.ToString("0.####", Inv);
                 case Delegate d: return string.Join("+", d.GetInvocationList().Select(x => x.Method.Name));
-                case IDictionary d when !inner: return "{" + string.Join(", ", d.Keys.Cast<object>().Take(8).Select(x => Fmt(x, true) + ": " + Fmt(d[x], true))) + (d.Count > 8 ? ", ... " + d.Count : "") + "}";
+                case IDictionary d when !inner: return "{" + string.Join(", ", d.Keys.Cast<object>().Take(8).Select(x => Fmt(x, true, depth) + ": " + Fmt(d[x], true, depth))) + (d.Count > 8 ? ", ... " + d.Count : "") + "}";
                 case IEnumerable e when !inner:
                     var l = e.Cast<object>().ToList();
-                    return "[" + string.Join(", ", l.Take(8).Select(x => Fmt(x, true))) + (l.Count > 8 ? ", ... " + l.Count : "") + "]";
+                    return "[" + string.Join(", ", l.Take(8).Select(x => Fmt(x, true, depth))) + (l.Count > 8 ? ", ... " + l.Count : "") + "]";
                 case IFormattable x: return x.ToString(null, Inv);
+                case var o when o.GetType().Assembly == typeof(GUIController).Assembly && depth < 4:
+                    // a plain object of the app: its public fields and properties, with the plain objects and arrays they hold
+                    var t = o.GetType();
+                    var ms = t.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + Fmt(f.GetValue(o), false, depth + 1))
+                        .Concat(t.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0).Select(p => p.Name + "=" + Fmt(p.GetValue(o), false, depth + 1)));
+                    return t.Name + " {" + string.Join(", ", ms) + "}";
                 default: return v.ToString();
             }
         }
