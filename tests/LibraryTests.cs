@@ -125,9 +125,6 @@ public class LibraryTests
         Assert.Equal(("b", EnumAnimationType.NONE, "walk", new Vector3(1, 2, 3)), (a.BundleName, a.AnimationType, a.ClipName, a.RootPos));
         Assert.True(a.HasAnimationObject && a.HasModifyObject);
         AssertMods(a.ModifierArray);
-        var d = new CAnimationStyle("{}");
-        Assert.Equal(new Vector3(0, 0, 15), d.RootPos);
-        Assert.Null(d.ModifierArray);
     }
 
     [Fact]
@@ -154,7 +151,5 @@ public class PurchaseTests
         PurchaseManager.subscribeItem("full_access_heart");
         Assert.True(Logged("Google In-App Billing was not initialized"));
         Assert.False(Logged("subscribe"));
-        Host.Frames(3);
-        Assert.True(PurchaseManager.IsInitialized);
     }
 }

@@ -182,11 +182,16 @@ public class SceneTests
     {
         Start("assetdownload");
         var dir = System.IO.Path.Combine(Root, "stubs", "Player", "scenes", "data") + "/";
-        Do($"call /Loader AssetDownloadManager.DownloadMyAsset \"{dir}\" Car Car_Target print", "wait 1");
-        Assert.Contains("{\"Car\": /Car, \"Car_Target\": /Car_Target}", Log);
-        Do($"call /Loader AssetDownloadManager.DownloadMyAsset \"{dir}\" Car None print", "wait 1");
-        Assert.Contains("{\"Car\": /Car}", Log);
-        Do("call /Loader AssetDownloadManager.DownloadMyAsset /nowhere/ Car Car_Target print", "wait 1");
-        Assert.Contains("{}", Log);
+        var loader = Get<AssetDownloadManager>("/Loader");
+        string Load(string folder, string target)
+        {
+            string got = null;
+            loader.StartCoroutine(loader.DownloadMyAsset(folder, "Car", target, d => got = string.Join(",", d.Select(kv => kv.Key + "=" + kv.Value.name))));
+            Host.Seconds(1);
+            return got;
+        }
+        Assert.Equal("Car=Car,Car_Target=Car_Target", Load(dir, "Car_Target"));
+        Assert.Equal("Car=Car", Load(dir, "None"));
+        Assert.Equal("", Load("/nowhere/", "Car_Target"));
     }
 }
