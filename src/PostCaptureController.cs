@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Hands the capture just taken to the share window: CEditImage loads the image saved under
-/// Constants.KEY_CAPTURE_PATH when it starts.
+/// Constants.KEY_CAPTURE_PATH each time the window is shown.
 /// </summary>
 public class PostCaptureController
 {
