@@ -98,12 +98,12 @@ public class CAnimationStyle {
 [JsonFx.Json.JsonOptInAttribute]
 public class _JAnimationStyle {
 
-	public bool animation_object;
-	public bool mega_modify_object;
+	[JsonFx.Json.JsonMemberAttribute]public bool animation_object;
+	[JsonFx.Json.JsonMemberAttribute]public bool mega_modify_object;
 	[JsonFx.Json.JsonMemberAttribute]public EnumAnimationType animation_type;
-	public string clip_name;
-	public string bundle_name;
-	public _JModifier[] mega_modifiers;
+	[JsonFx.Json.JsonMemberAttribute]public string clip_name;
+	[JsonFx.Json.JsonMemberAttribute]public string bundle_name;
+	[JsonFx.Json.JsonMemberAttribute]public _JModifier[] mega_modifiers;
 	/// <summary>
 	/// root_pos defaults to (0, 0, 15) when absent from the JSON.
 	/// </summary>

@@ -195,11 +195,11 @@ public class _JTextureMapping {
 [JsonFx.Json.JsonOptInAttribute]
 public class _JExtrusion {
 	
-	public int extrusion_mode;
-	public float extrusion_depth;
-	public float bevel_force;
-	public int steps;		// 1-10?
-	public float bevel_depth_percentage;
+	[JsonFx.Json.JsonMemberAttribute]public int extrusion_mode;
+	[JsonFx.Json.JsonMemberAttribute]public float extrusion_depth;
+	[JsonFx.Json.JsonMemberAttribute]public float bevel_force;
+	[JsonFx.Json.JsonMemberAttribute]public int steps;		// 1-10?
+	[JsonFx.Json.JsonMemberAttribute]public float bevel_depth_percentage;
 }
 
 [JsonFx.Json.JsonOptInAttribute]
@@ -211,7 +211,7 @@ public class _JModifierValue {
 
 [JsonFx.Json.JsonOptInAttribute]
 public class _JCommonValues {
-	public int Order;
+	[JsonFx.Json.JsonMemberAttribute]public int Order;
 	[JsonFx.Json.JsonMemberAttribute]public Vector3 Offset = Vector3.zero;
 	
 	[JsonFx.Json.JsonMemberAttribute]public Vector3 gizmoPos = Vector3.zero;
@@ -223,19 +223,19 @@ public class _JCommonValues {
 [JsonFx.Json.JsonOptInAttribute]
 public class _JModifier {
 
-	public string modifier_name;
-	public _JCommonValues common_values;
-	public _JModifierValue[] modifier_values;
+	[JsonFx.Json.JsonMemberAttribute]public string modifier_name;
+	[JsonFx.Json.JsonMemberAttribute]public _JCommonValues common_values;
+	[JsonFx.Json.JsonMemberAttribute]public _JModifierValue[] modifier_values;
 }
 
 [JsonFx.Json.JsonOptInAttribute]
 public class _JStyle  {
 	
-	public string[] material_names; // ChectCase: count == content
-	public int font_size;
-	public string font_name;
-	public _JExtrusion extrusion;
-	public _JTextureMapping texture_mapping;
-	public bool mega_modify_object;
-	public _JModifier[] mega_modifiers;
+	[JsonFx.Json.JsonMemberAttribute]public string[] material_names; // ChectCase: count == content
+	[JsonFx.Json.JsonMemberAttribute]public int font_size;
+	[JsonFx.Json.JsonMemberAttribute]public string font_name;
+	[JsonFx.Json.JsonMemberAttribute]public _JExtrusion extrusion;
+	[JsonFx.Json.JsonMemberAttribute]public _JTextureMapping texture_mapping;
+	[JsonFx.Json.JsonMemberAttribute]public bool mega_modify_object;
+	[JsonFx.Json.JsonMemberAttribute]public _JModifier[] mega_modifiers;
 }

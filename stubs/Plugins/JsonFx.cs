@@ -1,6 +1,7 @@
 // Stands in for the JsonFx.Json reader (namespace JsonFx.Json) and its Unity VectorConverter: a small
-// mapper over System.Text.Json's JsonDocument. Every public field is read (marked or not), enums by
-// name or number, arrays and nested objects; keys missing from the text keep the defaults.
+// mapper over System.Text.Json's JsonDocument. Public fields and properties are read (of a JsonOptIn
+// class only those marked JsonMember), enums by name or number, arrays and nested objects; keys
+// missing from the text keep the defaults.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -64,11 +65,14 @@ namespace JsonFx.Json
                 return a;
             }
             object obj = Activator.CreateInstance(t);
+            bool optIn = t.IsDefined(typeof(JsonOptInAttribute), true);
             foreach (JsonProperty p in e.EnumerateObject())
             {
                 FieldInfo f = t.GetField(p.Name, BindingFlags.Public | BindingFlags.Instance);
+                if (f != null && optIn && !f.IsDefined(typeof(JsonMemberAttribute), true)) continue;
                 if (f != null) { f.SetValue(obj, Read(f.FieldType, p.Value)); continue; }
                 PropertyInfo pi = t.GetProperty(p.Name, BindingFlags.Public | BindingFlags.Instance);
+                if (pi != null && optIn && !pi.IsDefined(typeof(JsonMemberAttribute), true)) continue;
                 if (pi != null && pi.CanWrite) pi.SetValue(obj, Read(pi.PropertyType, p.Value));
             }
             return obj;
