@@ -20,7 +20,7 @@ public class CEditImage : MonoBehaviour {
 		bool useMockimage = false;
 		string capture_path = PlayerPrefs.GetString(Constants.KEY_CAPTURE_PATH, string.Empty);
 		savedImagePath = capture_path;
-		// With no saved path, or a missing file, no image is loaded here.
+		// With no saved path, or a missing file, the mock texture is used instead.
 		if(!String.IsNullOrEmpty(capture_path))
 		{
 			if(File.Exists(capture_path))
@@ -42,6 +42,8 @@ public class CEditImage : MonoBehaviour {
 		{
 			useMockimage = true;
 		}
+		if(useMockimage)
+			this.SendMessage("onImagePicked", mockTexture);
 	}
 	
 	void onImagePicked(Texture2D tex)
@@ -120,6 +122,11 @@ public class CEditImage : MonoBehaviour {
 		{
 			Debug.LogError("Android JNI Exception in call to getStudentId ()");
 			Debug.LogException(ext);
+		}
+		finally
+		{
+			if(playerActivityContext != null)
+				playerActivityContext.Dispose();
 		}
 		
 		// Result is called even after an exception, so the caller always resumes.

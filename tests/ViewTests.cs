@@ -197,9 +197,11 @@ public class ViewTests
         Capture();
         Do("answer no", "frames 2");
         Assert.False(Active("/ShareCanvas"));
-        Capture();
-        Do("answer yes", "frames 2");
-        Host.Internet = false;
+        File.Delete(Capture());                             // the saved capture is gone: the mock image goes up
+        Do("answer yes", "frames 2", "press /ShareCanvas/Upload");
+        Assert.True(Until(() => Logged("WWW RESPONSE: Image uploaded.")));
+        Assert.Equal("Mock", Get<GUITexture>("/ShareCanvas").texture.name);
+        Host.Internet = false; Log.Clear();
         int n = Directory.GetFiles(Uploads).Length;
         Do("press /ShareCanvas/Upload", "press /ShareCanvas/Share", "wait 1");
         Assert.Equal(2, Log.Count(l => l.Contains("Not connected to internet.")));
