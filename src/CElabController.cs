@@ -181,9 +181,10 @@ public class CElabController : MonoBehaviour
 
     void HandleOnClicked_Cancel()
     {
-        if (client != null)
+        WebClient c = client;
+        if (c != null)
         {
-            client.CancelAsync();
+            c.CancelAsync();
         }
     }
 
@@ -494,6 +495,7 @@ public class CElabController : MonoBehaviour
         }
 
         Debug.LogError("NEED DOWNLOAD: " + needDownload);
+        _downloadCancelled = false;
 
         if (needDownload)
         {
@@ -546,10 +548,11 @@ public class CElabController : MonoBehaviour
             Directory.CreateDirectory(exportLocation);   
         }
 
-        zipfilepath = DownloadZipfileEx(url);
-        
         _downloadCompleted = false;
         _downloadCancelled = false;
+
+        zipfilepath = DownloadZipfileEx(url);
+        
 
         while (_downloadCompleted == false)
         {
@@ -596,6 +599,9 @@ public class CElabController : MonoBehaviour
                 client.Dispose();
                 client = null;
             }            
+
+            _downloadCancelled = true;
+            _downloadCompleted = true;
         }
 
         return zippath;

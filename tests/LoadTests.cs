@@ -50,6 +50,17 @@ public class LoadTests
         OpenModel(folder);
         Assert.True(Logged("NEED DOWNLOAD: False"));
         Assert.False(Logged("zippath made"));
+        Directory.Move(Cache, folder + "/aside");           // a cancelled download, then the cached model opens
+        Start("main", folder);
+        Assert.True(Until(() => Active("/HomeCanvas")));
+        Do(Heart);
+        Assert.True(Until(() => Logged("zippath made")));
+        Do("press " + Msg + "/Cancel");
+        Assert.True(Until(() => Logged("RETURNED FROM DownloadAndUnzip")));
+        Directory.Delete(Cache, true);
+        Directory.Move(folder + "/aside", Cache);
+        Do(Heart);
+        Assert.True(Until(() => Parts > 0));
         File.WriteAllText(Path.Combine(Cache, "Heart.info"), "garbage");
         Start("main", folder);
         Assert.True(Until(() => Active("/HomeCanvas")));
