@@ -8,6 +8,9 @@ using System.Collections.Generic;
 public class CTransparency : MonoBehaviour {
 
 	private GameObject target;
+	// Parts whose fade is running. Each tween's updates go to all of them, and a part leaves the
+	// list when its own tween completes, so a second tap does not take over the first part's fade.
+	private List<GameObject> fading = new List<GameObject>();
 	private CHighlight hl;
 	private static float fixed_transparency = 0.3f;
 
@@ -74,6 +77,7 @@ public class CTransparency : MonoBehaviour {
 			}
 			AudioManager.PlayOneShot(AudioThemes.GetAudioClip(AudioThemes.EnumAudioType.Glassy));
 			target.GetComponent<Renderer>().materials = newMats.ToArray();
+			fading.Add(target);
 			if(CTools.ActivityTweensEnabled()){
 				iTween.ValueTo(
 					target,
@@ -86,24 +90,28 @@ public class CTransparency : MonoBehaviour {
 						"onupdate", "OnTransparencyUpdate",
 						"onupdatetarget", this.gameObject,
 						"oncomplete", "OnTransparencyComplete",
-						"oncompletetarget", this.gameObject
+						"oncompletetarget", this.gameObject,
+						"oncompleteparams", target
 						)
 					);
 			}
 			else{
 				OnTransparencyUpdate(transparency);
+				OnTransparencyComplete(target);
 			}
 
 		}//if(!containsKey())
 	}//MakeTransparent()
 
-	private void OnTransparencyComplete()
+	private void OnTransparencyComplete(GameObject part)
 	{
+		fading.Remove(part);
 	}
 
 	private void OnTransparencyUpdate(float val)
 	{
-		foreach(Material mat in target.GetComponent<Renderer>().materials){
+		foreach(GameObject part in fading)
+		foreach(Material mat in part.GetComponent<Renderer>().materials){
 			Color clr = mat.color;
 			clr.a = val;
 			mat.color = clr;
@@ -113,7 +121,7 @@ public class CTransparency : MonoBehaviour {
 	/// <summary>
 	/// Matching is by substring, so the order of the checks matters. "Bumped Specular" also
 	/// contains "Specular", and "Bumped Diffuse" also contains "Diffuse". A shader that is already
-	/// transparent is copied as is. Any shader name not listed returns null.
+	/// transparent is copied as is, and so is any shader name not listed.
 	/// </summary>
 	private Material GetTransparentMaterial (Material mat, float transparency)
 	{
@@ -150,7 +158,7 @@ public class CTransparency : MonoBehaviour {
 			newMat.color = MakeTransparentColor(mat.color, transparency);
 		}
 
-		return newMat;
+		return newMat ?? new Material(mat);
 	}
 
 	private Color MakeTransparentColor (Color clr, float transparency)
@@ -165,7 +173,11 @@ public class CTransparency : MonoBehaviour {
 
 		if (fingerIndex ==FingerGestures.LEFT_MOUSE_BUTTON)
 		{
-			GameObject target = CTools.GetHitObject(fingerPos);
+			// The part is found as a tap finds it: the laser in the toggle_ovr view, and the
+			// position shifted in side-by-side mode.
+			if(GUIController.Instance.selectedMode == GUIController.EnumSelectionMode.SBSMode)
+				fingerPos.x = fingerPos.x + Screen.width/2;
+			GameObject target = GUIController.Instance.mainController.toggle_ovr ? CTools.GetLaserHitObject() : CTools.GetHitObject(fingerPos);
 			if(target != null)
 			{
 				this.target = target;

@@ -53,8 +53,13 @@ public class ToolTests
         Assert.Equal(1f, orig[0].color.a);
         Do("doubletap " + At("Aorta")); Host.Seconds(0.5f);
         Assert.Same(orig[0], P("Aorta").GetComponent<Renderer>().sharedMaterials[0]);
-        Tap("Aorta"); Tap("Left_Atrium"); Host.Seconds(0.5f);
-        Assert.Equal(0.3f, Alpha("Left_Atrium"), 3);
+        Do("set \"/Main Camera\" CMainController.toggle_ovr true", "tap 100 100"); Host.Seconds(0.5f);   // the laser picks the Aorta
+        Assert.Equal(0.3f, Alpha("Aorta"), 3);
+        Do("doubletap 100 100", "set \"/Main Camera\" CMainController.toggle_ovr false"); Host.Seconds(0.5f);
+        Assert.Equal(1f, Alpha("Aorta"));
+        P("Right_Ventricle").GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+        Do("tap " + At("Aorta"), "tap " + At("Left_Atrium"), "tap " + At("Right_Ventricle")); Host.Seconds(0.5f);   // before the first fade ends
+        Assert.All(new[] { "Aorta", "Left_Atrium", "Right_Ventricle" }, n => Assert.Equal(0.3f, Alpha(n), 3));
         Press("GlassyUndo");
         Assert.All(Parts, n => Assert.Equal(1f, Alpha(n)));
         Assert.Empty(CStore.MaterialData);
