@@ -46,7 +46,8 @@ public class AssetDownloadManager : MonoBehaviour
                 AssetBundle ab = www.assetBundle;
                 Object obj = ab.LoadAsset(name);
                 myObj = (GameObject)obj;
-                myDict.Add(name, myObj);
+                if (myObj)
+                    myDict.Add(name, myObj);
 
                 //loading imagetarget
                 Object imagetargetObj = ab.LoadAsset(imagetargetName);
@@ -56,7 +57,8 @@ public class AssetDownloadManager : MonoBehaviour
                     myDict.Add(imagetargetName, itObj);
                 }
 
-                Debug.Log("Loaded Obj Name: " + myObj.name);
+                if (myObj)
+                    Debug.Log("Loaded Obj Name: " + myObj.name);
 
                 //Unload asset for reloading
                 ab.Unload(false);

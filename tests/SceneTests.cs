@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -181,7 +182,7 @@ public class SceneTests
     public void AssetDownload()
     {
         Start("assetdownload");
-        var dir = System.IO.Path.Combine(Root, "stubs", "Player", "scenes", "data") + "/";
+        var dir = Path.Combine(Root, "stubs", "Player", "scenes", "data") + "/";
         var loader = Get<AssetDownloadManager>("/Loader");
         string Load(string folder, string target)
         {
@@ -193,5 +194,8 @@ public class SceneTests
         Assert.Equal("Car=Car,Car_Target=Car_Target", Load(dir, "Car_Target"));
         Assert.Equal("Car=Car", Load(dir, "None"));
         Assert.Equal("", Load("/nowhere/", "Car_Target"));
+        var other = Directory.CreateTempSubdirectory().FullName + "/";
+        File.WriteAllText(other + "Car.unity3d", "{\"Truck\":{}}");   // a bundle without the asset
+        Assert.Equal("", Load(other, "Car_Target"));
     }
 }
