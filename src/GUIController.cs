@@ -688,7 +688,7 @@ public class GUIController : MonoBehaviour
 
 		LoadPreview.DT_Preview();
 
-        enableMenuController = false;
+        enableMenuController = true;
         yield return null;
     }
 
@@ -1646,6 +1646,7 @@ public class GUIController : MonoBehaviour
 
 		LeftPanelScrollViewToggleGroup.allowSwitchOff = true;
         tgl3dView.isOn = true;
+        LeftPanelScrollViewToggleGroup.allowSwitchOff = false;
     }
 
     public void DestroyChilds(GameObject go, string[] exclusions)
