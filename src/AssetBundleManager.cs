@@ -65,10 +65,13 @@ public static class AssetBundleManager {
 	
 		using (WWW www = new WWW(url)) {
 			
+			progress = 0.0f;
 			while (!www.isDone){
-				// Download progress is divided by 2.5, so a finished download adds at most 0.4 to
-				// the message box progress.
-				MsgBoxController.Instance.AddProgressValue(www.progress / 2.5f);
+				// Download progress is divided by 2.5, and only its growth since the last poll is
+				// added, so a finished download adds at most 0.4 to the message box progress.
+				curprog = www.progress / 2.5f;
+				MsgBoxController.Instance.AddProgressValue(curprog - progress);
+				progress = curprog;
 				yield return new WaitForSeconds(0.1f);
 			}
 			

@@ -48,7 +48,7 @@ public class CAnalyzing : MonoBehaviour
 	
 	void Update()
 	{
-		if(Input.GetKey(KeyCode.Escape) && isInAnalyzingMode)
+		if(Input.GetKeyDown(KeyCode.Escape) && isInAnalyzingMode)
 		{
 			SendMessage("AnimateBack");
 		}

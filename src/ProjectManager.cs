@@ -33,6 +33,7 @@ public static class ProjectManager {
             yield return new WaitForSeconds(0.5f);
 
             new MobileNativeMessage(string.Empty, www.error);
+            www.Dispose();
             yield break;
         }
 

@@ -14,9 +14,8 @@ public class RayCaster : MonoBehaviour {
 	// Check ray hit or not
 	void Update () {
 		RaycastHit hit;
-		// Casts from the local position, so the ray is only in world space when the object has no
-		// parent offset.
-		Ray ray = new Ray(transform.localPosition, transform.forward);
+		// Casts from the world position, along the object's forward direction.
+		Ray ray = new Ray(transform.position, transform.forward);
 		
 		if(Physics.Raycast(ray, out hit, 10000.0f)) {
 			hitObjName = hit.collider.name;

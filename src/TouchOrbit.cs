@@ -56,6 +56,8 @@ public class TouchOrbit : MonoBehaviour {
 		{
 			Touch prevTouch1 = Input.GetTouch(0);
 			Touch prevTouch2 = Input.GetTouch(1);
+			if(prevTouch2.phase == TouchPhase.Began)
+				lastDist = Vector2.Distance(prevTouch1.position, prevTouch2.position);
 			if(prevTouch1.phase == TouchPhase.Moved || prevTouch2.phase == TouchPhase.Moved)
 			{
 				Touch touch1 = Input.GetTouch(0);
@@ -63,8 +65,8 @@ public class TouchOrbit : MonoBehaviour {
 				
 				curDist = Vector2.Distance(touch1.position, touch2.position);    //current distance between finger touches
 				
-				// Spreading the fingers compared with the last frame zooms in. lastDist starts at
-				// 0 and only updates while pinching, so the first pinch frame always zooms in.
+				// Spreading the fingers compared with the last frame zooms in. lastDist is taken
+				// anew when the second finger comes down, so a pinch never compares with an earlier one.
 				if(curDist > lastDist)
 				{
 					distance -= Vector2.Distance(touch1.deltaPosition, touch2.deltaPosition) * pinchSpeed / 10.0f;
