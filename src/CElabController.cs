@@ -553,7 +553,6 @@ public class CElabController : MonoBehaviour
 
         zipfilepath = DownloadZipfileEx(url);
         
-
         while (_downloadCompleted == false)
         {
             yield return new WaitForSeconds(1.0f);

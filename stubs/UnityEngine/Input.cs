@@ -17,13 +17,13 @@ public struct Touch
 
 public static class Input
 {
-	static HashSet<KeyCode> next = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+	static HashSet<KeyCode> next = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 	static Vector2 mouseNext; static bool leftNext, left, leftWas; static Vector3 mouse;
 	internal static float scrollNext; static float scroll;
 	internal static Touch[] touchNext = new Touch[0]; static Touch[] touch = new Touch[0];
 	internal static void Clear()
 	{
-		next.Clear(); held.Clear(); up.Clear(); down.Clear();
+		next.Clear(); held.Clear(); down.Clear(); up.Clear();
 		mouseNext = Vector2.zero; mouse = Vector3.zero; leftNext = left = leftWas = false;
 		scrollNext = scroll = 0; touchNext = touch = new Touch[0];
 	}
@@ -32,14 +32,14 @@ public static class Input
 	// keys, buttons and touches stay as set; a scroll counts for one frame
 	internal static void BeginFrame()
 	{
-		up = new HashSet<KeyCode>(held.Except(next)); down = new HashSet<KeyCode>(next.Except(held)); held = new HashSet<KeyCode>(next);
+		down = new HashSet<KeyCode>(next.Except(held)); up = new HashSet<KeyCode>(held.Except(next)); held = new HashSet<KeyCode>(next);
 		leftWas = left; left = leftNext; mouse = SystemCursor.Confine(mouseNext);
 		scroll = scrollNext; scrollNext = 0;
 		touch = touchNext.Select(t => { t.deltaPosition = SystemCursor.Confine(t.position) - SystemCursor.Confine(t.position - t.deltaPosition); t.position = SystemCursor.Confine(t.position); return t; }).ToArray();
 	}
 	public static bool GetKey(KeyCode k) => held.Contains(k);
-	public static bool GetKeyUp(KeyCode k) => up.Contains(k);
 	public static bool GetKeyDown(KeyCode k) => down.Contains(k);
+	public static bool GetKeyUp(KeyCode k) => up.Contains(k);
 	public static bool GetMouseButton(int b) => b == 0 && left;
 	public static bool GetMouseButtonDown(int b) => b == 0 && left && !leftWas;
 	public static float GetAxis(string n) => n == "Mouse ScrollWheel" ? scroll : 0;
