@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static World;
 
-// JOBS 3-12: the 3D tools on the opened Heart model, through the scene's buttons and taps.
+// The 3D tools on the opened Heart model, through the scene's buttons and taps.
 public class ToolTests
 {
     static GUIController G => GUIController.Instance;

@@ -73,7 +73,7 @@ public static class World
     public static bool Logged(string text) { lock (Log) return Log.Any(l => l.Contains(text)); }
     public static void Do(params string[] commands) { foreach (var c in commands) Shell.Exec(c); }
 
-    // Starts the main scene and opens the Heart model from the home canvas (JOBS 2).
+    // Starts the main scene and opens the Heart model from the home canvas.
     public static Player.Shell OpenModel(string dataFolder = null)
     {
         Start("main", dataFolder);

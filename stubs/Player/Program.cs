@@ -1,6 +1,6 @@
 // Stands in for Unity's player executable: `Player <scene-file> [data-folder] [command...]` loads the
 // scene, runs the commands given (device settings such as "set - Host.Internet false"), starts the
-// app, then runs the command lines read from standard input (DESIGN.md section 5).
+// app, then runs the command lines read from standard input.
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,7 +1,7 @@
 // Stands in for Unity's player host: builds scenes and feeds input to the engine stand-in from
-// command lines (DESIGN.md section 5). Not part of the app. A line is words split at spaces (quote
+// command lines. Not part of the app. A line is words split at spaces (quote
 // a word that holds spaces: "/Main Camera"); '#' starts a comment line. Besides the commands of
-// DESIGN.md: `active PATH`, `key NAME down|up`, `slider PATH TARGET Method` (a Slider sending Method(value)), and
+// the README: `active PATH`, `key NAME down|up`, `slider PATH TARGET Method` (a Slider sending Method(value)), and
 // `button` with several arguments calls the method with them (a Unity button can pass one); a
 // button may also call a GameObject method (SetActive) of its target.
 // While a scene file loads, its new root objects stay inactive; they wake (Awake, OnEnable) at the

@@ -1,6 +1,6 @@
 // Stands in for the app's web server (http://api.example/...): the DIGI id, model record, activity,
 // token, activation and image-upload endpoints and the model downloads, answered from memory and
-// from the sample models in models/<asset>/ (DESIGN.md section 4). Reached through http_proxy, so
+// from the sample models in models/<asset>/. Reached through http_proxy, so
 // requests come in absolute form; routes use the path only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
