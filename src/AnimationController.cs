@@ -211,7 +211,7 @@ public class AnimationController : MonoBehaviour {
 
 		float height = (!currentAnimal) ? 0 : 200.0f;
 		float heightRequired = animationNames.Length * 40 + 60;
-		float height2 = Mathf.Min(heightRequired, 300);
-		winRect = GUI.Window(0, new Rect(winRect.x, winRect.y, winRect.width, height2), CreateWindow, "Animations");
+		float windowHeight = Mathf.Min(heightRequired, 300);
+		winRect = GUI.Window(0, new Rect(winRect.x, winRect.y, winRect.width, windowHeight), CreateWindow, "Animations");
 	}
 }

@@ -114,7 +114,7 @@ public class CAnalyzing : MonoBehaviour
 		
 		//Getting Information
 		string title = LanguageManager.GetChildTitle(GUIController.Instance.SelectedTextureName, hitObject.gameObject.name);
-		string desc1 = LanguageManager.GetChildDesc(GUIController.Instance.SelectedTextureName, hitObject.gameObject.name);
+		string desc = LanguageManager.GetChildDesc(GUIController.Instance.SelectedTextureName, hitObject.gameObject.name);
 
 		GUIController.Instance.tbOrbit.Freeze(true);
 		HighlightManager.Highlight(hitObject, false);

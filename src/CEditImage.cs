@@ -91,13 +91,13 @@ public class CEditImage : MonoBehaviour {
 		form.AddField("latitude", CLocation.Instance.GetLatitude().ToString());
 		form.AddField("longitude", CLocation.Instance.GetLongitude().ToString());
 		
-		WWW url = new WWW(Constants.URL_UPLOAD_IMAGE, form);
+		WWW www = new WWW(Constants.URL_UPLOAD_IMAGE, form);
 		
-		yield return url;
+		yield return www;
 		
 		MNP.HidePreloader();
 		
-		Debug.Log("---------------onUploadImage()-WWW RESPONSE: " + url.text);
+		Debug.Log("---------------onUploadImage()-WWW RESPONSE: " + www.text);
 	}
 
 	IEnumerator GetStudentId (System.Action<int> Result)

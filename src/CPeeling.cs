@@ -122,18 +122,17 @@ public class CPeeling : MonoBehaviour
     void FG_OnFigerDown(int fingerIndex, Vector2 fingerPos)
     {
 
-        // Despite its name, overGUI is true when the pointer is NOT over a UI element.
-        bool overGUI = false;
+        bool notOverGUI = false;
         if (Input.touchCount > 0)
         {
             // On touch devices only the first touch is checked, whichever finger raised the event.
-            overGUI = !EventSystem.current.IsPointerOverGameObject(Input.touches [0].fingerId);
+            notOverGUI = !EventSystem.current.IsPointerOverGameObject(Input.touches [0].fingerId);
         } else
         {
-            overGUI = !EventSystem.current.IsPointerOverGameObject();
+            notOverGUI = !EventSystem.current.IsPointerOverGameObject();
         }
 
-        if (overGUI)
+        if (notOverGUI)
         {
             LeftPanelNavigator.Instance.OnHide();
             RightPanelNavigator.Instance.OnHide();
