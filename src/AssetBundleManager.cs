@@ -46,8 +46,7 @@ public static class AssetBundleManager {
 		string key = url;
 		key = key.Replace("file:///", string.Empty);
 		key = key.Replace("file://", string.Empty);
-		string n  = Path.GetFileName(key);
-		return n + version;
+		return Path.GetFileName(key) + version;
 	}
 
 
@@ -110,14 +109,14 @@ public static class AssetBundleManager {
 			
 			
 		 	// You can't modify a collection while enumerating it
-			ArrayList uselesslnfo = new ArrayList();
+			ArrayList keysToUnload = new ArrayList();
 		    Dictionary<string, AssetBundleRef>.KeyCollection myCol = dictAssetBundleRef.Keys;
 			foreach( string keyName in myCol){
-				uselesslnfo.Add(keyName);
+				keysToUnload.Add(keyName);
 			}
-			for (int i=0; i< uselesslnfo.Count ; i++)
+			for (int i=0; i< keysToUnload.Count ; i++)
 			{
-				string keyName = uselesslnfo[i].ToString();
+				string keyName = keysToUnload[i].ToString();
 			    AssetBundleRef abRef;				
 		        if (dictAssetBundleRef.TryGetValue(keyName, out abRef) == true) {
                      abRef.assetBundle.Unload(allObjects);

@@ -81,7 +81,7 @@ public class LoadPreview {
         Camera mainCam = CTools.GetMainCamera();
         // Falls back to finding "/Main Camera" by path when CTools returns no camera.
         if (mainCam == null) 
-            maincam = GameObject.Find("/Main Camera");
+            maincam = GameObject.Find(Constants.MAINCAM_NAME);
         else 
             maincam = mainCam.gameObject;
 
@@ -95,9 +95,9 @@ public class LoadPreview {
 	
     public static void Close_DT_Preview () {
 
-        DTPreview arp = maincam.GetComponent<DTPreview>();
-        if (arp != null) {
-            Object.DestroyImmediate(arp);
+        DTPreview dtp = maincam.GetComponent<DTPreview>();
+        if (dtp != null) {
+            Object.DestroyImmediate(dtp);
         }
 
         maincam.transform.localPosition = camBakPos;
