@@ -34,8 +34,7 @@ public class AssetDownloadManager : MonoBehaviour
         yield return www;
         
         GameObject myObj = null;
-        Dictionary<string, GameObject> myDict = null;
-        myDict = new Dictionary<string, GameObject>();
+        Dictionary<string, GameObject> myDict = new Dictionary<string, GameObject>();
 
 
         if (www.isDone)
@@ -44,8 +43,7 @@ public class AssetDownloadManager : MonoBehaviour
             if (www.error == null)
             {
                 AssetBundle ab = www.assetBundle;
-                Object obj = ab.LoadAsset(name);
-                myObj = (GameObject)obj;
+                myObj = (GameObject)ab.LoadAsset(name);
                 if (myObj)
                     myDict.Add(name, myObj);
 

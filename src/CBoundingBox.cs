@@ -111,10 +111,7 @@ public class CBoundingBox : MonoBehaviour {
     Material MakeLineMaterial()
     {
         // This needs a shader named "Solid Color" to be found at runtime.
-        Shader shader1 = Shader.Find("Solid Color");
-
-
-        var mat = new Material(shader1);
+        var mat = new Material(Shader.Find("Solid Color"));
 
 
 

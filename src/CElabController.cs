@@ -121,8 +121,6 @@ public class CElabController : MonoBehaviour
 
     void ActionAvailableDeviceAccountsLoaded(List<string> accounts)
     {
-        string str = "Device contains following google accounts:\n";
-
         foreach (string account in accounts)
         {
             Debug.LogError("ACCOUNT: " + account);
@@ -404,7 +402,7 @@ public class CElabController : MonoBehaviour
         bool error = false;
         if (!string.IsNullOrEmpty(www.error))
         {
-            MobileNativeMessage msg = new MobileNativeMessage("Error", "Error occurred while downloading data!\nPlease check your internet connection and try again.");
+            new MobileNativeMessage("Error", "Error occurred while downloading data!\nPlease check your internet connection and try again.");
             error = true;
         }
 
@@ -426,7 +424,7 @@ public class CElabController : MonoBehaviour
             if (!model.url.StartsWith("http:"))
             {
                 error = true;
-                MobileNativeMessage msg = new MobileNativeMessage("Error", model.url);
+                new MobileNativeMessage("Error", model.url);
             }
         }
 

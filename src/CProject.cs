@@ -72,8 +72,7 @@ public class CProject
 
         // The instantiated object is released right after creation when IOManager reports it.
         ItemId = IOManager.Instantiate(string.Empty, ((GameObject)oi._object).transform, EnumObjectType.COMMONOBJECT);
-        CObject obj = IOManager.GetInstantiatedObject(ItemId);
-        if (obj != null)
+        if (IOManager.GetInstantiatedObject(ItemId) != null)
             IOManager.ReleaseObject(ItemId);
 
         yield return null;

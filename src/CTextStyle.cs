@@ -109,7 +109,7 @@ public class CModifierValue {
 	public string FieldName;
 	public string FieldValue;
 	
-	// Adding code to set type of value in a particular modifier value
+	// Converts FieldValue to a value of the type that it names.
 	public object GetAppropriateValue() {
 		
 		// FieldValue has the form "type:value", for example "float:2.5" gives 2.5f and "bool:0"
@@ -122,12 +122,10 @@ public class CModifierValue {
 			case "int":
 				// Parsing uses the current culture, so decimal separators follow the device
 				// locale.
-				int id = int.Parse(val);
-				return id;
+				return int.Parse(val);
 			
 			case "float":
-				float fd = float.Parse(val);
-				return fd;
+				return float.Parse(val);
 			
 			case "bool":
 				// Booleans are sent as integers; any non-zero value is true.

@@ -1730,8 +1730,7 @@ public class GUIController : MonoBehaviour
 
 	public Animator GetAnimator()
 	{
-		Animator tempAnim = null;
-		return tempAnim;
+		return null;
 	}
 
     public void InitStep(int pStepIndex, int pDirection)

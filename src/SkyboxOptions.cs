@@ -50,7 +50,7 @@ public class SkyboxOptions : MonoBehaviour {
 		
 		foreach(String name in skyboxes.Keys){
 			if(GUILayout.Button(name)){
-				Material skybox =  (Material)skyboxes[name];
+				Material skybox =  skyboxes[name];
 				
 				Skybox sb = cam.gameObject.GetComponent<Skybox>();
 
